@@ -1,0 +1,14 @@
+using UnityEngine;
+public class MissionEvents {
+	public enum MissionEvent {
+		GoBack,
+		GoNext,
+		GoMenu,
+		GoHome
+	}
+	
+	/// <summary>
+	/// Navigation requests a mission raises to whatever hosts it.
+	/// </summary>
+	public delegate void MisisonEventHandler(IMission mission, MissionEvent e);
+}
