@@ -139,7 +139,7 @@ public class MissionsPageController : PageController
             _missionPage = null;
 
             // Mission Select
-            if (DataManager.MissionType == MissionData.MissionType.Normal)
+            if (DataManager.MissionType == MissionData.MissionType.Identity)
             {
                 this._titleLabel.text = Localization.Localize("Missions.Title");
             }
@@ -162,7 +162,7 @@ public class MissionsPageController : PageController
 
             this._titleLabel.text = TextUtils.ProcessCharacters(missionData.Title_2);
 
-            if(missionData.Type == MissionData.MissionType.Normal)
+            if(missionData.Type == MissionData.MissionType.Identity)
             {
                 Debug.Log("Identity Mission Load");
 
@@ -203,7 +203,7 @@ public class MissionsPageController : PageController
             Debug.Log("Current mission is " + DataManager.CurrentMission.Id);
         } 
 
-        // Stays null if missionData has a type other than Normal or Poll.
+        // Stays null if missionData has a type other than Identity or Poll.
         this._currentPanel = instance;
     }
 
@@ -258,7 +258,7 @@ public class MissionsPageController : PageController
 
         _currentData = data;
 
-        if (data.Type == MissionData.MissionType.Normal)
+        if (data.Type == MissionData.MissionType.Identity)
         {
             TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_MISSIONS_PLAY, TrackingUtilWrapper.PAGE_MISSIONS_SUB_MENU, data.TrackingId, string.Empty);
         }

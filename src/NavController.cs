@@ -8,7 +8,7 @@ public class NavController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-
+        AddPrefab(_gameNavPrefab);
     }
     
     // Update is called once per frame

@@ -207,7 +207,7 @@ public class NotificationManager : MonoBehaviour {
         DataManager.UpdateConnectionStatus();
         Data.ConnectionStatus connectionStatus = DataManager.Instance.GetConnectionStatus();
         bool isOnline = false;
-        if(connectionStatus == Data.ConnectionStatus.Online) {
+        if(connectionStatus == Data.ConnectionStatus.ONLINE) {
             isOnline = true;
         }
 
@@ -235,6 +235,25 @@ public class NotificationManager : MonoBehaviour {
 
     public void UpdateGalleryNotifications(Data.GalleryData data) {
 
+        // The id is the gallery's item type, "Photo", "Bio" or "Video": the ids NotificationController opens.
+        if(string.IsNullOrEmpty(data.Notification) || data.Albums.Length == 0 || data.Albums[0].Items.Length == 0) {
+            return;
+        }
+        Data.Item item = data.Albums[0].Items[0];
+        string id = item.Type.ToString();
+        if(id != "Photo" && id != "Bio" && id != "Video") {
+            return;
+        }
+
+        // Add it if it doesn't exist, as UpdateMissions does.
+        foreach(Notification notification in _notificationList) {
+            if(string.Equals(id, notification.Id)) {
+                return;
+            }
+        }
+        string datasource = item.Source == Notification.SERVER ? Notification.SERVER : Notification.RESOURCES;
+        _notificationList.Add(Notification.Create(data.Notification, id, data.Version, false, false, datasource));
+        Save();
     }
 
 	public Notification CurrentNotification {
@@ -259,7 +278,7 @@ public class NotificationManager : MonoBehaviour {
         DataManager.UpdateConnectionStatus();
         Data.ConnectionStatus connectionStatus = DataManager.Instance.GetConnectionStatus();
         bool isOnline = false;
-        if(connectionStatus == Data.ConnectionStatus.Online) {
+        if(connectionStatus == Data.ConnectionStatus.ONLINE) {
             isOnline = true;
         }
 

@@ -141,8 +141,8 @@ public class UserNavPageController : PageController
         Data.MissionData[] missions = DataManager.Instance.GetMissionsData();
         foreach (var m in missions)
         {
-            // Only user missions get a button on this panel.
-            if (m.Type != Data.MissionType.User)
+            // Only identity missions get a button on this panel; polls do not.
+            if (m.Type != Data.MissionData.MissionType.Identity)
                 continue;
 
             Transform click = Instantiate(MissionButtonPrefab) as Transform;

@@ -107,24 +107,24 @@ namespace Data
         public string Serialize()
         {
             var root = new Hashtable();
-            root.Add(KEY_VOTE_COUNTER, VoteCounter);
-            root.Add(KEY_NEXT_COUNTER, NextCounter);
-            root.Add(KEY_RESET_COUNTER, ResetCounter);
-            root.Add(KEY_SETTINGS_TOUCH_COUNTER, SettingsTouchCounter);
-            root.Add(KEY_PRODUCT_INTERACTION_COUNTER, ProductInteractionCounter);
-            root.Add(KEY_SWIPE_INTERACTION_COUNTER, SwipeInteractionCounter);
-            root.Add(KEY_SCAN_TOUCH_COUNTER, ScanTouchCounter);
-            root.Add(KEY_BOT_COMPLETED_COUNTER, BotCompletedCounter);
-            root.Add(KEY_BOT_MOVE_COUNTER, BotMoveCounter);
-            root.Add(KEY_BOT_CUSTOMIZED_COUNTER, BotCustomizedCounter);
-            root.Add(KEY_BOT_ADDED_COUNTER, BotAddedCounter);
-            root.Add(KEY_AR_ACTIVATED_COUNTER, ARActivatedCounter);
-            root.Add(KEY_AR_STOPPED_COUNTER, ARStoppedCounter);
-            root.Add(KEY_AR_ACTIVATE_GRIMLOCK_COUNTER, ARActivateGrimlockCounter);
-            root.Add(KEY_RECRUIT_MORE_COUNTER, RecruitMoreCounter);
+            root.Add(KEY_VOTE_COUNTER, VoteCounter.ToString());
+            root.Add(KEY_NEXT_COUNTER, NextCounter.ToString());
+            root.Add(KEY_RESET_COUNTER, ResetCounter.ToString());
+            root.Add(KEY_SETTINGS_TOUCH_COUNTER, SettingsTouchCounter.ToString());
+            root.Add(KEY_PRODUCT_INTERACTION_COUNTER, ProductInteractionCounter.ToString());
+            root.Add(KEY_SWIPE_INTERACTION_COUNTER, SwipeInteractionCounter.ToString());
+            root.Add(KEY_SCAN_TOUCH_COUNTER, ScanTouchCounter.ToString());
+            root.Add(KEY_BOT_COMPLETED_COUNTER, BotCompletedCounter.ToString());
+            root.Add(KEY_BOT_MOVE_COUNTER, BotMoveCounter.ToString());
+            root.Add(KEY_BOT_CUSTOMIZED_COUNTER, BotCustomizedCounter.ToString());
+            root.Add(KEY_BOT_ADDED_COUNTER, BotAddedCounter.ToString());
+            root.Add(KEY_AR_ACTIVATED_COUNTER, ARActivatedCounter.ToString());
+            root.Add(KEY_AR_STOPPED_COUNTER, ARStoppedCounter.ToString());
+            root.Add(KEY_AR_ACTIVATE_GRIMLOCK_COUNTER, ARActivateGrimlockCounter.ToString());
+            root.Add(KEY_RECRUIT_MORE_COUNTER, RecruitMoreCounter.ToString());
 
-            // Every counter is always written, so a file saved by this method contains all fifteen
-            // keys.
+            // Every counter is always written, as a string as Deserialize reads it, so a file saved
+            // by this method contains all fifteen keys.
             return MiniJSON.JsonEncode(root);
         }
 

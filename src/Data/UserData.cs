@@ -194,25 +194,24 @@ namespace Data
 			Hashtable hash = new Hashtable();
 			
 			hash.Add(KEY_LOCALE, LocalePlugin.LocaleWrapper.GetLocaleCode());
-			hash.Add(KEY_BUILD_NUMBER, PublishConfiguration.BuildNumber);
+			hash.Add(KEY_BUILD_NUMBER, PublishConfiguration.BuildNumber.ToString());
 
-			// Most numbers are written as JSON numbers here, while Deserialize casts each to
-			// string; Energon alone is written as a string.
-			hash.Add(KEY_FACTION, (int) Faction);
+			// Numbers are written as strings, matching the string casts in Deserialize.
+			hash.Add(KEY_FACTION, ((int) Faction).ToString());
 			hash.Add(KEY_USERNAME, UserName);
 			hash.Add(KEY_ENERGON, Energon.ToString ());
-			hash.Add(KEY_USER_ID, UserId);			
+			hash.Add(KEY_USER_ID, UserId.ToString());			
 			hash.Add(KEY_MISSIONS_COMPLETE, MissionsComplete);
 			hash.Add(KEY_MISSIONS_ATTEMPTED, MissionsAttempted);			
-			hash.Add(KEY_MISSIONS_COUNT, MissionsCount);			
+			hash.Add(KEY_MISSIONS_COUNT, MissionsCount.ToString());			
 			hash.Add(KEY_POLL_MISSIONS_COMPLETE, PollMissionsComplete);
 			hash.Add(KEY_POLL_MISSIONS_ATTEMPTED, PollMissionsAttempted);			
-			hash.Add(KEY_POLL_MISSIONS_COUNT, PollMissionsCount);	
-			hash.Add(KEY_PHOTOS_COUNT, PhotosCount);			
-			hash.Add(KEY_BIOS_COUNT, BiosCount);			
-			hash.Add(KEY_MORE_COUNT, MoreCount);			
-			hash.Add(KEY_TOYS_COUNT, ToysCount);			
-			hash.Add(KEY_VIDEOS_COUNT, VideosCount);			
+			hash.Add(KEY_POLL_MISSIONS_COUNT, PollMissionsCount.ToString());	
+			hash.Add(KEY_PHOTOS_COUNT, PhotosCount.ToString());			
+			hash.Add(KEY_BIOS_COUNT, BiosCount.ToString());			
+			hash.Add(KEY_MORE_COUNT, MoreCount.ToString());			
+			hash.Add(KEY_TOYS_COUNT, ToysCount.ToString());			
+			hash.Add(KEY_VIDEOS_COUNT, VideosCount.ToString());			
 			
 			string json = MiniJSON.JsonEncode(hash);
 			

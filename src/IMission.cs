@@ -1,0 +1,12 @@
+/// <summary>
+/// A mission page shown inside the missions page: identity missions and polls.
+/// </summary>
+public interface IMission
+{
+	event MissionEvents.MisisonEventHandler OnMissionEvent;
+
+	void Init(Data.MissionData data);
+	bool IsMoving();
+	void Next();
+	void Back();
+}
