@@ -114,10 +114,6 @@ namespace UnityEngine
 	{
 		public byte[] bytes { get; }
 
-		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text))
-		{
-		}
-
 		internal TextAsset(byte[] bytes)
 		{
 			this.bytes = bytes;

@@ -8,20 +8,6 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Component
 	{
-		bool _enabled = true;
-
-		public bool enabled
-		{
-			get { return _enabled; }
-			set
-			{
-				if (_enabled == value)
-					return;
-				_enabled = value;
-				Host.Apply(this);
-			}
-		}
-
 		/// <summary>Runs the routine to its first yield now; later steps run once a frame.</summary>
 		public void StartCoroutine(IEnumerator routine)
 		{

@@ -162,7 +162,7 @@ namespace UnityEngine
 			bool active = c.gameObject.activeInHierarchy;
 			if (!active && c is MonoBehaviour behaviour)
 				Routines.Stop(behaviour, null);
-			bool on = c.awoken && !c.destroyed && active && (!(c is MonoBehaviour mb) || mb.enabled);
+			bool on = c.awoken && !c.destroyed && active;
 			if (on == c.enabledCalled)
 				return;
 			c.enabledCalled = on;
@@ -307,9 +307,6 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
-		Backspace = 8,
-		Return = 13,
-		Escape = 27,
-		Space = 32
+		Escape = 27
 	}
 }

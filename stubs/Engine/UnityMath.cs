@@ -15,16 +15,6 @@ namespace UnityEngine
 			this.y = y;
 		}
 
-		public static implicit operator Vector3(Vector2 v)
-		{
-			return new Vector3(v.x, v.y, 0f);
-		}
-
-		public static implicit operator Vector2(Vector3 v)
-		{
-			return new Vector2(v.x, v.y);
-		}
-
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
@@ -40,10 +30,6 @@ namespace UnityEngine
 			this.x = x;
 			this.y = y;
 			this.z = z;
-		}
-
-		public Vector3(float x, float y) : this(x, y, 0f)
-		{
 		}
 
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
@@ -126,7 +112,6 @@ namespace UnityEngine
 		}
 
 		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 
 		/// <summary>Approximate, as Unity's: the squared RGBA distance is below 1e-10.</summary>
 		public static bool operator ==(Color lhs, Color rhs)
@@ -188,11 +173,6 @@ namespace UnityEngine
 		public static float Clamp01(float value)
 		{
 			return value < 0f ? 0f : value > 1f ? 1f : value;
-		}
-
-		public static float Lerp(float a, float b, float t)
-		{
-			return a + (b - a) * Clamp01(t);
 		}
 	}
 
