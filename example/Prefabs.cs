@@ -71,6 +71,7 @@ public static class Prefabs
 		{ "EnterInitialsIntroController.rightScroller", Scroller },
 		{ "MainPageController._advertisement", g => { g.AddComponent<UIButton>(); Child(g, "thumb").AddComponent<UITexture>(); } },
 		{ "MainPageController._energonTab", g => g.SetActive(false) },
+		{ "MainPageController._energonMap", g => g.SetActive(false) },
 		{ "GalleryItem.imageHolder", g => g.AddComponent<UITexture>() },
 		{ "GalleryPageController.galleryContainer", g => g.AddComponent<UIScrollView>() },
 		{ "ToyGalleryPageController.galleryContainer", g => g.AddComponent<UIScrollView>() },
