@@ -86,9 +86,12 @@ public class UIButton : MonoBehaviour
 		}
 	}
 
-	/// <summary>Would show the enabled or disabled colour; nothing is drawn.</summary>
+	/// <summary>Whether it shows the enabled or the disabled colour (nothing is drawn).</summary>
+	public bool showsEnabled { get; private set; } = true;
+
 	public void UpdateColor(bool shouldBeEnabled, bool immediate)
 	{
+		showsEnabled = shouldBeEnabled;
 	}
 
 	/// <summary>The click message: runs onClick with current set, unless disabled.</summary>
