@@ -65,7 +65,7 @@ public class ComponentTests
 	[Fact]
 	public void NavButtonShowsItsPageOnceTheNavPageIsHidden()
 	{
-		using (Play play = new Play())
+		using (Hosted host = new Hosted())
 		{
 			GameObject prefab = GameObject.CreatePrefab("GameNav", g =>
 			{
@@ -87,12 +87,15 @@ public class ComponentTests
 			GameObject holder = null;
 			Host.Build(() =>
 			{
+				UIRoot root = new GameObject("UIRoot").AddComponent<UIRoot>();
+				root.manualHeight = 768;
+				new GameObject("MainSceneController").AddComponent<MainSceneController>()._uiRoot = root;
 				holder = new GameObject("PanelHolder");
 				NavController nav = new GameObject("NavController").AddComponent<NavController>();
 				nav._panelHolder = holder.transform;
 				nav._gameNavPrefab = prefab;
 			});
-			play.Run("wait 0.2");
+			Host.Run(0.2f);
 			GameNavPageController navPage = holder.GetComponentInChildren<GameNavPageController>();
 			Assert.Equal("GameNav(Clone)", navPage.transform.parent.name);
 			Assert.Same(holder.transform, navPage.transform.parent.parent);
@@ -104,7 +107,7 @@ public class ComponentTests
 			Assert.True(movies.activeSelf);
 			Assert.False(scan.activeSelf);
 			Assert.Equal(-922f, movies.transform.localPosition.y);
-			play.Run("wait 0.5");
+			Host.Run(0.5f);
 			Assert.Equal(0f, movies.transform.localPosition.y);
 			Assert.False(scan.activeSelf);
 		}
@@ -124,20 +127,21 @@ public class ComponentTests
 				Host.Build(() => page = MoviePage(null, "MovieTimes"));
 				page.Init(null);
 				page.Show();
+				int start = play.Output.Length;
 				page._yesButton.OnClick();
-				Assert.DoesNotContain("[url]", play.Output);
+				Assert.DoesNotContain("[url]", play.Output.Substring(start));
 				play.Run("wait 0.5");
 				if (exit == "_noButton")
 				{
 					page._yesButton.OnClick();
-					Assert.Contains("[url] http://links.example/movie-times", play.Output);
+					Assert.Contains("[url] http://links.example/movie-times", play.Output.Substring(start));
 					play.Run("wait 0.5");
 					Assert.True(page != null);
 				}
 				if (exit == "escape")
 					play.Run("key escape");
 				else
-					page.transform.Find(exit).GetComponent<UIButton>().OnClick();
+					Array.Find(page.GetComponentsInChildren<UIButton>(true), b => b.name == exit).OnClick();
 				play.Run("wait 0.5");
 				Assert.True(page == null);
 			}
