@@ -505,13 +505,6 @@ public class ServerHandler : MonoBehaviour
 				}
 				yield break;
 			}
-			// The queue is cleared as soon as the transport succeeds, before the reply is
-			// decrypted, so a reply that fails to decode still drops the queued missions.
-			if (method == SERVER_COMPLETE_MISSION)
-			{
-				// clear the queue on success.
-				DataManager.Instance.ClearMissionCompleteQueue();
-			}
 			string decrypted = string.Empty;
 			try 
 			{
@@ -524,6 +517,13 @@ public class ServerHandler : MonoBehaviour
 				var errorHash = GenerateErrorResponse(method);
 				DispatchResponse(errorHash);
 				yield break;
+			}
+			// The queue is cleared once the reply has been decrypted, so a reply that fails to
+			// decode keeps the queued missions for the next send.
+			if (method == SERVER_COMPLETE_MISSION)
+			{
+				// clear the queue on success.
+				DataManager.Instance.ClearMissionCompleteQueue();
 			}
 			
 			// A reply that is not a JSON object yields null, which is still dispatched, so
