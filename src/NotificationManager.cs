@@ -221,6 +221,11 @@ public class NotificationManager : MonoBehaviour {
             // If it doesn't, only remove the notification if it's not a mission from the server.
             if(missionData == null) {
 
+                // Gallery prompts (ids Photo, Bio, Video) have no mission: keep them.
+                if(notification.Id == "Photo" || notification.Id == "Bio" || notification.Id == "Video") {
+                    continue;
+                }
+
                 // If we're online and it's a server datasource, don't remove it.
                 if(isOnline && notification.Datasource.Equals(Notification.SERVER)) {
                     continue;
@@ -251,8 +256,8 @@ public class NotificationManager : MonoBehaviour {
                 return;
             }
         }
-        string datasource = item.Source == Notification.SERVER ? Notification.SERVER : Notification.RESOURCES;
-        _notificationList.Add(Notification.Create(data.Notification, id, data.Version, false, false, datasource));
+        // Stored as resources: GetNotification skips server ones while online, and offline there is no reply to add it.
+        _notificationList.Add(Notification.Create(data.Notification, id, data.Version, false, false, Notification.RESOURCES));
         Save();
     }
 

@@ -6,6 +6,8 @@ using UnityEngine;
 /// </summary>
 public class SlideViewer : MonoBehaviour
 {
+	public UIButton backButton;
+
 	private GameObject _slidePrefab;
 	private GameObject _slide;
 
@@ -16,6 +18,7 @@ public class SlideViewer : MonoBehaviour
 	public void Init(GameObject slidePrefab, Data.Album[] albums, bool fromGallery)
 	{
 		_slidePrefab = slidePrefab;
+		EventDelegate.Add(backButton.onClick, OnBackClicked);
 	}
 
 	/// <summary>
