@@ -74,6 +74,7 @@ public static class Prefabs
 		{ "GalleryItem.imageHolder", g => g.AddComponent<UITexture>() },
 		{ "GalleryPageController.galleryContainer", g => g.AddComponent<UIScrollView>() },
 		{ "ToyGalleryPageController.galleryContainer", g => g.AddComponent<UIScrollView>() },
+		{ "ToyGalleryPageController.slideViewer", g => g.SetActive(false) },
 		{ "ToyGalleryPageController.filterButtons", g => Child(g, "title").AddComponent<UILabel>() },
 		{ "MainPageController+MenuButtons.missions", Badge }, { "MainPageController+MenuButtons.videos", Badge },
 		{ "MainPageController+MenuButtons.photos", Badge }, { "MainPageController+MenuButtons.movieBios", Badge },
