@@ -76,8 +76,9 @@ public class GalleryTests
 	[Fact]
 	public void GalleryShowsTitledAlbumsAndGridOfThumbnailsAndHighlightsAPressedItem()
 	{
+		string data = Returning();
 		using (Server server = new Server())
-		using (Play play = new Play(Returning(), server.Url))
+		using (Play play = new Play(data, server.Url))
 		{
 			Open(play, "photos");
 			string screen = play.Screen();
@@ -89,6 +90,12 @@ public class GalleryTests
 			Assert.False(item.playIcon.gameObject.activeSelf);
 			Items()[0].SendMessage("OnPress", false);
 			Assert.False(item.highLight.gameObject.activeSelf);
+		}
+		// Saved content and thumbnails, with no backend.
+		using (Play play = new Play(data, offline: true))
+		{
+			Open(play, "photos");
+			Assert.Equal(4, Regex.Matches(play.Screen(), "texture imageHolder 6x5").Count);
 		}
 		// Bundled content (no backend): its own thumbnails from Resources.
 		using (Play play = new Play(Returning()))
