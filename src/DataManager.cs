@@ -437,12 +437,23 @@ public class DataManager : MonoBehaviour
 		{
 			User.Energon = Convert.ToInt32(response[ServerHandler.KEY_ENERGON_TOTAL]);
 		}
-		if (response.ContainsKey(ServerHandler.KEY_ENERGON_AUTOBOT) && response.ContainsKey(ServerHandler.KEY_ENERGON_DECEPTICON))
-		{
-			Energon.SetEnergon(Convert.ToInt64(response[ServerHandler.KEY_ENERGON_AUTOBOT]), Convert.ToInt64(response[ServerHandler.KEY_ENERGON_DECEPTICON]));
-		}
+		TakeEnergonTotals(response);
 		User.Save();
 		Energon.Save();
+	}
+
+	/// <summary>
+	/// Takes both sides' totals into Energon from a backend reply that carries them; false when it
+	/// does not.
+	/// </summary>
+	public static bool TakeEnergonTotals(Hashtable response)
+	{
+		if (!response.ContainsKey(ServerHandler.KEY_ENERGON_AUTOBOT) || !response.ContainsKey(ServerHandler.KEY_ENERGON_DECEPTICON))
+		{
+			return false;
+		}
+		Energon.SetEnergon(Convert.ToInt64(response[ServerHandler.KEY_ENERGON_AUTOBOT]), Convert.ToInt64(response[ServerHandler.KEY_ENERGON_DECEPTICON]));
+		return true;
 	}
 
 	public void AddMissionToMissionCompleteQueue(string missionId, int energon)

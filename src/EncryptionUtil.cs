@@ -29,7 +29,6 @@ public class EncryptionUtil
 	{
 		aes = Aes.Create();
 		aes.Key = KEY;
-		aes.IV = IV;
 	}
 
 	public string Encrypt(string plain)

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using UnityEngine;
 
@@ -29,10 +28,8 @@ public class EnergonMap : MonoBehaviour
 	private void HandleOnServerEvent(ServerHandler server, Hashtable response)
 	{
 		if (response != null && response[ServerHandler.KEY_RESULT] as string == ServerHandler.RESULT_SUCCESS
-			&& response.ContainsKey(ServerHandler.KEY_ENERGON_AUTOBOT) && response.ContainsKey(ServerHandler.KEY_ENERGON_DECEPTICON))
+			&& DataManager.TakeEnergonTotals(response))
 		{
-			DataManager.Energon.SetEnergon(Convert.ToInt64(response[ServerHandler.KEY_ENERGON_AUTOBOT]),
-				Convert.ToInt64(response[ServerHandler.KEY_ENERGON_DECEPTICON]));
 			DataManager.Energon.Save();
 		}
 		autobotEnergonLabel.text = DataManager.Energon.AutobotEnergon.ToString();

@@ -81,13 +81,13 @@ public class MainSceneController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Makes a page from the prefab under the holder, with its labels localized.
+	/// Makes a page (or the ad) from the prefab under the holder, with its labels localized.
 	/// </summary>
-	private PageController AddPage(GameObject prefab)
+	private GameObject AddPage(GameObject prefab)
 	{
 		GameObject go = NGUITools.AddChild(_pageHolder, prefab);
 		PrefabList.Instance.LocalizeTextInGameObject(go);
-		return go.GetComponent<PageController>();
+		return go;
 	}
 
 	/// <summary>
@@ -111,7 +111,7 @@ public class MainSceneController : MonoBehaviour
 			_mainPage = null;
 		}
 
-		_introPage = AddPage(PrefabList.Pages.Intro);
+		_introPage = AddPage(PrefabList.Pages.Intro).GetComponent<PageController>();
 		_introPage.OnHide += HandleOnIntroHide;
 		_introPage.Init(null);
 		_introPage.Show();
@@ -128,7 +128,7 @@ public class MainSceneController : MonoBehaviour
 
 	private void ShowMainPage()
 	{
-		_mainPage = (MainPageController)AddPage(PrefabList.Pages.MainMenu);
+		_mainPage = AddPage(PrefabList.Pages.MainMenu).GetComponent<MainPageController>();
 		_mainPage.OnPanelRequest += HandleOnPanelRequest;
 		_mainPage.Init(null);
 		_mainPage.Show();
@@ -171,7 +171,7 @@ public class MainSceneController : MonoBehaviour
 
 	private void OpenPanel(Panel panel)
 	{
-		PageController page = AddPage(GetPanelPrefab(panel));
+		PageController page = AddPage(GetPanelPrefab(panel)).GetComponent<PageController>();
 		page.OnHide += HandleOnPanelHide;
 
 		switch (panel)
@@ -265,9 +265,7 @@ public class MainSceneController : MonoBehaviour
 
 	private void ShowAd()
 	{
-		GameObject go = NGUITools.AddChild(_pageHolder, PrefabList.Panels.Advertisement);
-		PrefabList.Instance.LocalizeTextInGameObject(go);
-		go.GetComponent<AdController>().LoadAd(DataManager.CurrentAd.ImageFull, DataManager.CurrentAd.ExternalLink);
+		AddPage(PrefabList.Panels.Advertisement).GetComponent<AdController>().LoadAd(DataManager.CurrentAd.ImageFull, DataManager.CurrentAd.ExternalLink);
 	}
 
 	public PageController GetCurrentPanelController()

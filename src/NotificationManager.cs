@@ -222,7 +222,7 @@ public class NotificationManager : MonoBehaviour {
             if(missionData == null) {
 
                 // Gallery prompts (ids Photo, Bio, Video) have no mission: keep them.
-                if(notification.Id == "Photo" || notification.Id == "Bio" || notification.Id == "Video") {
+                if(System.Array.IndexOf(GALLERY_IDS, notification.Id) >= 0) {
                     continue;
                 }
 
@@ -238,15 +238,20 @@ public class NotificationManager : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// The ids of gallery prompts (the item types NotificationController opens); they have no mission.
+    /// </summary>
+    private static readonly string[] GALLERY_IDS = { "Photo", "Bio", "Video" };
+
     public void UpdateGalleryNotifications(Data.GalleryData data) {
 
-        // The id is the gallery's item type, "Photo", "Bio" or "Video": the ids NotificationController opens.
+        // The id is the gallery's item type, one of GALLERY_IDS.
         if(string.IsNullOrEmpty(data.Notification) || data.Albums.Length == 0 || data.Albums[0].Items.Length == 0) {
             return;
         }
         Data.Item item = data.Albums[0].Items[0];
         string id = item.Type.ToString();
-        if(id != "Photo" && id != "Bio" && id != "Video") {
+        if(System.Array.IndexOf(GALLERY_IDS, id) < 0) {
             return;
         }
 
