@@ -64,6 +64,15 @@ public class EventDelegate
 			if (list.Contains(del)) del.Execute();
 		}
 	}
+
+	/// <summary>Executes the list with the sender as its class's `current` (UIButton.current, ...) meanwhile.</summary>
+	internal static void Execute<T>(List<EventDelegate> list, ref T current, T sender)
+	{
+		T previous = current;
+		current = sender;
+		Execute(list);
+		current = previous;
+	}
 }
 
 public class UIButton : MonoBehaviour
@@ -98,10 +107,7 @@ public class UIButton : MonoBehaviour
 	public void OnClick()
 	{
 		if (!_isEnabled) return;
-		UIButton previous = current;
-		current = this;
-		EventDelegate.Execute(onClick);
-		current = previous;
+		EventDelegate.Execute(onClick, ref current, this);
 	}
 }
 
@@ -137,10 +143,7 @@ public class UIToggle : MonoBehaviour
 			}
 		}
 		_value = state;
-		UIToggle previous = current;
-		current = this;
-		EventDelegate.Execute(onChange);
-		current = previous;
+		EventDelegate.Execute(onChange, ref current, this);
 	}
 
 	protected void OnEnable()
@@ -178,10 +181,7 @@ public class UIProgressBar : MonoBehaviour
 			float v = Mathf.Clamp01(value);
 			if (v == _value) return;
 			_value = v;
-			UIProgressBar previous = current;
-			current = this;
-			EventDelegate.Execute(onChange);
-			current = previous;
+			EventDelegate.Execute(onChange, ref current, this);
 		}
 	}
 }

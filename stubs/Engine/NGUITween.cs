@@ -33,10 +33,7 @@ public abstract class UITweener : MonoBehaviour
 		OnUpdate(factor);
 		if (factor < 1f) return;
 		_running = false;
-		UITweener previous = current;
-		current = this;
-		EventDelegate.Execute(onFinished);
-		current = previous;
+		EventDelegate.Execute(onFinished, ref current, this);
 	}
 }
 

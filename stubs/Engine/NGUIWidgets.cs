@@ -1,6 +1,5 @@
 // Stand-in for the NGUI toolkit's widgets: UIWidget, UILabel, UISprite, UITexture, plus UIRoot and
 // UIAnchor. Nothing is drawn; widgets keep the sizes, texts and textures the game gives them.
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>Base of every drawn element: a size in UI pixels.</summary>
@@ -76,20 +75,7 @@ public class UITexture : UIWidget
 /// <summary>Root of the UI: the fixed height the UI is laid out for.</summary>
 public class UIRoot : MonoBehaviour
 {
-	/// <summary>Enabled roots, in the order they were enabled.</summary>
-	public static List<UIRoot> list = new List<UIRoot>();
-
 	public int manualHeight = 720;
-
-	protected void OnEnable()
-	{
-		list.Add(this);
-	}
-
-	protected void OnDisable()
-	{
-		list.Remove(this);
-	}
 }
 
 /// <summary>Keeps an offset relative to the screen; the offset is only stored.</summary>
