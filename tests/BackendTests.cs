@@ -26,16 +26,6 @@ public class BackendTests
 			"tap nextButton", "wait 2", "tap button" + answer, "wait 2", "tap nextButton", "wait 6");
 	}
 
-	static string NewPlayer(string server, string side = "autobotToggle")
-	{
-		string data = Play.NewFolder();
-		using (Play play = new Play(data, server))
-		{
-			play.PlayIntro(side);
-		}
-		return data;
-	}
-
 	static int Count(string text, string part)
 	{
 		return Regex.Matches(text, Regex.Escape(part)).Count;
@@ -101,7 +91,7 @@ public class BackendTests
 		{
 			StringWriter requests = new StringWriter();
 			backend.Server.Log = requests;
-			string data = NewPlayer(backend.Url);
+			string data = Play.PlayedFolder(backend.Url);
 			foreach (string method in new[] { "missions", "videos", "photos", "bios", "franchise_toys", "more", "ads" })
 				Assert.Contains("POST /get_" + method + ".php -> success", requests.ToString());
 			Assert.Contains("Convoy at dawn", File.ReadAllText(Path.Combine(data, "data/photos.json")));
@@ -125,7 +115,7 @@ public class BackendTests
 	{
 		using (Backend backend = new Backend())
 		{
-			string data = NewPlayer(backend.Url);
+			string data = Play.PlayedFolder(backend.Url);
 			using (Play play = new Play(data, backend.Url, true))
 			{
 				ToMenu(play);
@@ -172,11 +162,7 @@ public class BackendTests
 	{
 		using (Backend backend = new Backend())
 		{
-			string data = Play.NewFolder();
-			using (Play play = new Play(data, backend.Url))
-			{
-				play.PlayIntro("decepticonToggle");
-			}
+			string data = Play.PlayedFolder(backend.Url, "decepticonToggle");
 			// Another player earns energon for the other side.
 			using (Play other = new Play(null, backend.Url))
 			{
@@ -203,7 +189,7 @@ public class BackendTests
 		{
 			StringWriter requests = new StringWriter();
 			backend.Server.Log = requests;
-			string data = NewPlayer(backend.Url);
+			string data = Play.PlayedFolder(backend.Url);
 			string images = Path.Combine(data, "data/images.json");
 			using (Play play = new Play(data, backend.Url))
 			{
@@ -307,7 +293,7 @@ public class BackendTests
 		string data;
 		using (Backend backend = new Backend())
 		{
-			data = NewPlayer(backend.Url);
+			data = Play.PlayedFolder(backend.Url);
 			string photos = File.ReadAllText(Path.Combine(data, "data/photos.json"));
 
 			// An error reply (a method the backend does not know) keeps what was there.

@@ -9,41 +9,6 @@ using Xunit;
 /// <summary>Issue 5: photo, bio, video, more and toy galleries, the slide viewer, gallery prompts and the ad.</summary>
 public class GalleryTests
 {
-	/// <summary>The backend stand-in over a copy of its content, with (file, text, replacement) edits.</summary>
-	sealed class Server : IDisposable
-	{
-		public readonly BackendServer Backend;
-		public readonly string ContentDir;
-
-		public Server(params string[] edits)
-		{
-			string dir = ContentDir = Play.NewFolder();
-			string from = Path.Combine(AppContext.BaseDirectory, "content");
-			foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-			{
-				string to = Path.Combine(dir, Path.GetRelativePath(from, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(file, to);
-			}
-			for (int i = 0; i < edits.Length; i += 3)
-			{
-				string path = Path.Combine(dir, edits[i]);
-				string text = File.ReadAllText(path);
-				Assert.Contains(edits[i + 1], text);
-				File.WriteAllText(path, text.Replace(edits[i + 1], edits[i + 2]));
-			}
-			Backend = new BackendServer(0, 0, dir);
-			Backend.Start();
-		}
-
-		public string Url { get { return Backend.Url; } }
-
-		public void Dispose()
-		{
-			Backend.Stop();
-		}
-	}
-
 	/// <summary>A returning player's data folder (profile saved, so no intro), with saved prompts if given.</summary>
 	static string Returning(string notifications = null)
 	{
@@ -77,7 +42,7 @@ public class GalleryTests
 	public void GalleryShowsTitledAlbumsAndGridOfThumbnailsAndHighlightsAPressedItem()
 	{
 		string data = Returning();
-		using (Server server = new Server())
+		using (Backend server = new Backend())
 		using (Play play = new Play(data, server.Url))
 		{
 			Open(play, "photos");
@@ -108,7 +73,7 @@ public class GalleryTests
 	[Fact]
 	public void BioOpensTheSlideViewerAndBackThenEscapeCloseItAndTheGallery()
 	{
-		using (Server server = new Server())
+		using (Backend server = new Backend())
 		using (Play play = new Play(Returning(), server.Url))
 		{
 			Open(play, "movieBios");
@@ -130,7 +95,7 @@ public class GalleryTests
 	[Fact]
 	public void VideoPlaysFullScreenAndIsTracked()
 	{
-		using (Server server = new Server())
+		using (Backend server = new Backend())
 		using (Play play = new Play(Returning(), server.Url))
 		{
 			Open(play, "videos");
@@ -148,7 +113,7 @@ public class GalleryTests
 	[Fact]
 	public void MoreItemAsksBeforeOpeningItsLink()
 	{
-		using (Server server = new Server())
+		using (Backend server = new Backend())
 		using (Play play = new Play(Returning(), server.Url))
 		{
 			Open(play, "more");
@@ -167,30 +132,30 @@ public class GalleryTests
 	[Fact]
 	public void LeavingAGalleryCompletesItsMissionOnceAndClearsItsBadge()
 	{
-		using (Server server = new Server("videos.json", "\"id\": \"video_1\",", "\"id\": \"video_1\", \"mission_id\": \"videos_visit\", \"reward\": \"150\","))
+		using (Backend server = new Backend(0, "videos.json", "\"id\": \"video_1\",", "\"id\": \"video_1\", \"mission_id\": \"videos_visit\", \"reward\": \"150\","))
 		using (Play play = new Play(null, server.Url))
 		{
 			play.PlayIntro();
 			play.Run("tap _noButton", "wait 2");
 			Assert.Contains("button videos\nlabel badgeCount: 2\n", play.Screen());
 			int id = int.Parse(Regex.Match(play.File("data/userdata.json"), "\"user_id\":\"(\\d+)\"").Groups[1].Value);
-			long before = server.Backend.UserEnergon(id);
+			long before = server.Server.UserEnergon(id);
 			play.Run("tap videos", "wait 3", "tap _backButton", "wait 3");
 			string screen = play.Screen();
 			Assert.Contains("label _energonAmountLabel: 150", screen);
 			Assert.Contains("button videos\nbutton photos", screen);
-			Assert.Equal(before + 150, server.Backend.UserEnergon(id));
+			Assert.Equal(before + 150, server.Server.UserEnergon(id));
 			Assert.Contains("videos_visit", play.File("data/userdata.json"));
 			Assert.Contains("\"videos_count\":\"2\"", play.File("data/userdata.json"));
 			play.Run("tap videos", "wait 3", "key escape", "wait 3");
-			Assert.Equal(before + 150, server.Backend.UserEnergon(id));
+			Assert.Equal(before + 150, server.Server.UserEnergon(id));
 		}
 	}
 
 	[Fact]
 	public void ToysOnlineFilterBySortPanelOpenASlideAndCompleteTheToysMission()
 	{
-		using (Server server = new Server())
+		using (Backend server = new Backend())
 		using (Play play = new Play(Returning(), server.Url))
 		{
 			Open(play, "toys");
@@ -231,7 +196,7 @@ public class GalleryTests
 	public void GalleryPromptShowsOnlineAndOfflineAndYesOpensThatGallery()
 	{
 		string data = Returning("[{\"notification\":\"A raider\",\"viewed\":\"true\",\"version\":\"2\",\"id\":\"identity_raider\",\"datasource\":\"server\",\"completed\":\"true\"},{\"notification\":\"A scout was sighted. Can you name it?\",\"viewed\":\"true\",\"version\":\"1\",\"id\":\"identity_scout\",\"datasource\":\"resources\",\"completed\":\"true\"}]");
-		using (Server server = new Server("photos.json", "\"albums\":", "\"notification\": \"New photos are in. Take a look!\", \"albums\":"))
+		using (Backend server = new Backend(0, "photos.json", "\"albums\":", "\"notification\": \"New photos are in. Take a look!\", \"albums\":"))
 		using (Play play = new Play(data, server.Url))
 		{
 			play.Run("wait 4");
@@ -253,7 +218,7 @@ public class GalleryTests
 	public void EachReturnShowsTheNextAdWhosePanelOpensItsLinkOrCloses()
 	{
 		string ad3 = "\"ads\": [ { \"id\": \"ad_3\", \"version\": \"2\", \"title\": \"Soon\", \"datasource\": \"server\", \"reward\": \"0\", \"mission_id\": \"\", \"tracking_id\": \"ad_soon\", \"internal_link\": \"\", \"external_link\": \"https://brand.example/soon/\", \"image\": { \"thumb\": \"images/full.png\", \"full\": \"images/thumb.png\" } },";
-		using (Server server = new Server("ads.json", "\"ads\": [", ad3))
+		using (Backend server = new Backend(0, "ads.json", "\"ads\": [", ad3))
 		using (Play play = new Play(Returning(), server.Url))
 		{
 			play.Run("wait 4", "tap _noButton", "wait 2");
@@ -293,7 +258,7 @@ public class GalleryTests
 	[Fact]
 	public void ThumbnailIsCroppedToTheCentreInTheTileProportions()
 	{
-		using (Server server = new Server("photos.json", "\"id\": \"photo_1\", \"version\": \"2\", \"type\": \"photo\", \"datasource\": \"server\", \"title\": \"Convoy at dawn\", \"image\": { \"thumb\": \"images/thumb.png\"",
+		using (Backend server = new Backend(0, "photos.json", "\"id\": \"photo_1\", \"version\": \"2\", \"type\": \"photo\", \"datasource\": \"server\", \"title\": \"Convoy at dawn\", \"image\": { \"thumb\": \"images/thumb.png\"",
 			"\"id\": \"photo_1\", \"version\": \"2\", \"type\": \"photo\", \"datasource\": \"server\", \"title\": \"Convoy at dawn\", \"image\": { \"thumb\": \"images/wide.png\"",
 			"photos.json", "\"title\": \"City at night\", \"image\": { \"thumb\": \"images/thumb.png\"", "\"title\": \"City at night\", \"image\": { \"thumb\": \"images/tall.png\""))
 		{
@@ -314,7 +279,7 @@ public class GalleryTests
 	}
 
 	/// <summary>An image whose pixel at (x, y) has red 20x and green 20y, into the backend's images.</summary>
-	static void WriteImage(Server server, string name, int width, int height)
+	static void WriteImage(Backend server, string name, int width, int height)
 	{
 		Texture2D tex = new Texture2D(width, height, TextureFormat.ARGB32, false);
 		Color[] colors = new Color[width * height];
@@ -329,7 +294,7 @@ public class GalleryTests
 	[Fact]
 	public void EmptyAlbumKeepsItsHeaderAndRowAndGetsNoToyFilter()
 	{
-		using (Server server = new Server("photos.json", "\t\t{\n\t\t\t\"id\": \"photos_2\"", "\t\t" + Empty + "\n\t\t{\n\t\t\t\"id\": \"photos_2\"",
+		using (Backend server = new Backend(0, "photos.json", "\t\t{\n\t\t\t\"id\": \"photos_2\"", "\t\t" + Empty + "\n\t\t{\n\t\t\t\"id\": \"photos_2\"",
 			"toys.json", "\"albums\": [", "\"albums\": [" + Empty))
 		using (Play play = new Play(Returning(), server.Url))
 		{

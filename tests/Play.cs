@@ -69,6 +69,17 @@ public sealed class Play : IDisposable
 			"wait 1", "tap nextButton", "wait 2", "tap nextButton", "wait 5");
 	}
 
+	/// <summary>The data folder of a player who has been through the intro as `side`.</summary>
+	public static string PlayedFolder(string server = "http://127.0.0.1:9/", string side = "autobotToggle")
+	{
+		string data = NewFolder();
+		using (Play play = new Play(data, server))
+		{
+			play.PlayIntro(side);
+		}
+		return data;
+	}
+
 	public void Dispose()
 	{
 		Host.Reset();
@@ -77,14 +88,32 @@ public sealed class Play : IDisposable
 	}
 }
 
-/// <summary>The backend stand-in on a free loopback port, for one test.</summary>
+/// <summary>
+/// The backend stand-in on a free loopback port, for one test, over its own copy of the content
+/// with (file, text, replacement) edits.
+/// </summary>
 public sealed class Backend : IDisposable
 {
 	public readonly BackendServer Server;
+	public readonly string ContentDir = Play.NewFolder();
 
-	public Backend(int latestBuild = 0)
+	public Backend(int latestBuild = 0, params string[] edits)
 	{
-		Server = new BackendServer(0, latestBuild, Path.Combine(AppContext.BaseDirectory, "content"));
+		string from = Path.Combine(AppContext.BaseDirectory, "content");
+		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(ContentDir, Path.GetRelativePath(from, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			System.IO.File.Copy(file, to);
+		}
+		for (int i = 0; i < edits.Length; i += 3)
+		{
+			string path = Path.Combine(ContentDir, edits[i]);
+			string text = System.IO.File.ReadAllText(path);
+			Assert.Contains(edits[i + 1], text);
+			System.IO.File.WriteAllText(path, text.Replace(edits[i + 1], edits[i + 2]));
+		}
+		Server = new BackendServer(0, latestBuild, ContentDir);
 		Server.Start();
 	}
 

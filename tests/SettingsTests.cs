@@ -4,15 +4,6 @@ using Xunit;
 /// <summary>Issue 6: the settings page, its help and credits pages, the privacy link and the reset.</summary>
 public class SettingsTests
 {
-	/// <summary>A player who has been through the intro (a folder of their data).</summary>
-	static string PlayedFolder()
-	{
-		string data = Play.NewFolder();
-		using (Play play = new Play(data))
-			play.PlayIntro();
-		return data;
-	}
-
 	/// <summary>A returning player's start, to the main page's menu, then the settings page.</summary>
 	static void OpenSettings(Play play)
 	{
@@ -43,7 +34,7 @@ public class SettingsTests
 	[Fact]
 	public void EffectsVolumeIsSavedPlayedAndKeptAfterARestart()
 	{
-		string data = PlayedFolder();
+		string data = Play.PlayedFolder();
 		using (Play play = new Play(data))
 		{
 			OpenSettings(play);
@@ -64,7 +55,7 @@ public class SettingsTests
 	[Fact]
 	public void ResetAsksFirstThenStartsANewPlayerWhoseIntroCanBePlayedAgain()
 	{
-		using (Play play = new Play(PlayedFolder()))
+		using (Play play = new Play(Play.PlayedFolder()))
 		{
 			Assert.Contains("\"viewed\":\"true\"", play.File("data/notifications.json"));
 			OpenSettings(play);
@@ -101,7 +92,7 @@ public class SettingsTests
 	[Fact]
 	public void HelpAndCreditsOpenAndReturnByBackEscapeOrHome()
 	{
-		using (Play play = new Play(PlayedFolder()))
+		using (Play play = new Play(Play.PlayedFolder()))
 		{
 			OpenSettings(play);
 			play.Run("tap helpButton", "wait 2");
@@ -127,7 +118,7 @@ public class SettingsTests
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		try
 		{
-			using (Play play = new Play(PlayedFolder()))
+			using (Play play = new Play(Play.PlayedFolder()))
 			{
 				OpenSettings(play);
 				play.Run("tap privacyPolicyButton", "wait 1");
@@ -152,7 +143,7 @@ public class SettingsTests
 	[Fact]
 	public void HomeAndEscapeLeaveSettingsForTheMenu()
 	{
-		using (Play play = new Play(PlayedFolder()))
+		using (Play play = new Play(Play.PlayedFolder()))
 		{
 			OpenSettings(play);
 			play.Run("tap homeButton", "wait 2");

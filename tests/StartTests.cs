@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -39,13 +40,8 @@ public class StartTests
 	[Fact]
 	public void ReturningPlayerSkipsTheIntro()
 	{
-		string data = Play.NewFolder();
-		string name;
-		using (Play play = new Play(data))
-		{
-			play.PlayIntro("decepticonToggle");
-			name = Regex.Match(play.File("data/userdata.json"), "\"username\":\"([^\"]+)\"").Groups[1].Value;
-		}
+		string data = Play.PlayedFolder(side: "decepticonToggle");
+		string name = Regex.Match(File.ReadAllText(Path.Combine(data, "data/userdata.json")), "\"username\":\"([^\"]+)\"").Groups[1].Value;
 		using (Play play = new Play(data))
 		{
 			play.Run("wait 0.2");
