@@ -80,18 +80,18 @@ public class DataManager : MonoBehaviour
 	private static Data.AdvertisingDataCollection _ads;
 	private static Dictionary<string, string> _versions = new Dictionary<string, string>();
 
+	/// <summary>
+	/// Content requests go through _server one at a time; mission completions through a
+	/// ServerHandler of their own, whose replies go to ProcessMissionCompleteCall.
+	/// </summary>
 	private ServerHandler _server;
+	private ServerHandler _missionServer;
 	/// <summary>
 	/// Index in KINDS of the next content kind to ask for, and the method of the content request
 	/// waiting for its reply (null when none).
 	/// </summary>
 	private int _nextKind;
 	private string _asking;
-	/// <summary>
-	/// True during the ServerHandler.CompleteMission call: the replies it builds itself carry no
-	/// method name and arrive before the call returns.
-	/// </summary>
-	private bool _completing;
 
 	void Awake()
 	{
@@ -141,6 +141,8 @@ public class DataManager : MonoBehaviour
 
 		_server = gameObject.AddComponent<ServerHandler>();
 		_server.OnServerEvent += HandleOnServerEvent;
+		_missionServer = gameObject.AddComponent<ServerHandler>();
+		_missionServer.OnServerEvent += (server, response) => ProcessMissionCompleteCall(response);
 		_nextKind = 0;
 		AskNext();
 	}
@@ -259,13 +261,7 @@ public class DataManager : MonoBehaviour
 		string method = response != null ? response[ServerHandler.KEY_SERVER_METHOD] as string : null;
 		if (method == null)
 		{
-			method = _completing ? ServerHandler.SERVER_COMPLETE_MISSION : _asking;
-		}
-
-		if (method == ServerHandler.SERVER_COMPLETE_MISSION)
-		{
-			ProcessMissionCompleteCall(response);
-			return;
+			method = _asking;
 		}
 
 		int index = Array.IndexOf(METHODS, method);
@@ -304,8 +300,6 @@ public class DataManager : MonoBehaviour
 			case "videos": NotificationManager.Instance.UpdateGalleryNotifications(VideoData); break;
 			case "photos": NotificationManager.Instance.UpdateGalleryNotifications(PhotoData); break;
 			case "bios": NotificationManager.Instance.UpdateGalleryNotifications(BioData); break;
-			case "toys": NotificationManager.Instance.UpdateGalleryNotifications(ToyData); break;
-			case "more": NotificationManager.Instance.UpdateGalleryNotifications(MoreData); break;
 		}
 	}
 
@@ -414,9 +408,7 @@ public class DataManager : MonoBehaviour
 			User.completeMission(missionId);
 		}
 
-		_completing = true;
-		_server.CompleteMission(userId, missionId, energon);
-		_completing = false;
+		_missionServer.CompleteMission(userId, missionId, energon);
 
 		// Saved here as well, since a send that fails in transit brings no reply.
 		User.Save();

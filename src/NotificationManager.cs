@@ -11,6 +11,10 @@ public class NotificationManager : MonoBehaviour {
 	private const string TRUE = "true";
 
     public const string DATA_PATH = "data/notifications.json";
+    /// <summary>
+    /// The ids of gallery prompts (the item types NotificationController opens); they have no mission.
+    /// </summary>
+    private static readonly string[] GALLERY_IDS = { "Photo", "Bio", "Video" };
 
     public static NotificationManager Instance { get; private set; }
 
@@ -237,11 +241,6 @@ public class NotificationManager : MonoBehaviour {
             }
         }
     }
-
-    /// <summary>
-    /// The ids of gallery prompts (the item types NotificationController opens); they have no mission.
-    /// </summary>
-    private static readonly string[] GALLERY_IDS = { "Photo", "Bio", "Video" };
 
     public void UpdateGalleryNotifications(Data.GalleryData data) {
 

@@ -518,17 +518,17 @@ public class ServerHandler : MonoBehaviour
 				DispatchResponse(errorHash);
 				yield break;
 			}
-			// The queue is cleared once the reply has been decrypted, so a reply that fails to
-			// decode keeps the queued missions for the next send.
-			if (method == SERVER_COMPLETE_MISSION)
-			{
-				// clear the queue on success.
-				DataManager.Instance.ClearMissionCompleteQueue();
-			}
 			
 			// A reply that is not a JSON object yields null, which is still dispatched, so
 			// listeners must handle a null response.
 			Hashtable resultTable = MiniJSON.JsonDecode(decrypted) as Hashtable;
+			// The queue is cleared only by a reply that says success, so a reply that fails to
+			// decode or reports an error keeps the queued missions for the next send.
+			if (method == SERVER_COMPLETE_MISSION && resultTable != null && resultTable[KEY_RESULT] as string == RESULT_SUCCESS)
+			{
+				// clear the queue on success.
+				DataManager.Instance.ClearMissionCompleteQueue();
+			}
 
 			if (resultTable != null) resultTable.Add(KEY_SERVER_METHOD, method);
 			DispatchResponse(resultTable);

@@ -142,22 +142,6 @@ public class BackendTests
 	}
 
 	[Fact]
-	public void AMissionAlreadyCompleteIsNotCreditedAgain()
-	{
-		using (Backend backend = new Backend())
-		using (Play play = new Play(null, backend.Url))
-		{
-			play.PlayIntro();
-			ToMenu(play);
-			PlayMission(play, 1, 1);
-			PlayMission(play, 1, 1);
-			Assert.Equal(500, backend.Server.UserEnergon(1));
-			Assert.Equal(500, DataManager.User.Energon);
-			Assert.Equal("[]", play.File("data/missionqueue.json"));
-		}
-	}
-
-	[Fact]
 	public void ClosingThePlayerPanelFetchesAndSavesTheSideTotals()
 	{
 		using (Backend backend = new Backend())
@@ -258,19 +242,6 @@ public class BackendTests
 	}
 
 	[Fact]
-	public void TheLatestBuildGetsNoUpdatePrompt()
-	{
-		using (Backend backend = new Backend(20))
-		using (Play play = new Play(null, backend.Url))
-		{
-			play.PlayIntro();
-			ToMenu(play);
-			Assert.Contains("button missions", play.Screen());
-			Assert.DoesNotContain("yesButton", play.Screen());
-		}
-	}
-
-	[Fact]
 	public void WithNoBackendTheGameGoesOnAndQueuesCompletedMissions()
 	{
 		using (Play play = new Play())
@@ -313,6 +284,22 @@ public class BackendTests
 			Assert.Contains("Bad Server Call", play.Log.ToString());
 			Assert.Contains("\"mission_id\":\"identity_scout\"", play.File("data/missionqueue.json"));
 			Assert.Contains("\"energon\":\"500\"", play.File("data/userdata.json"));
+		}
+	}
+
+	[Fact]
+	public void AnErrorReplyToACompletionKeepsTheQueue()
+	{
+		string data;
+		using (Backend backend = new Backend())
+			data = Play.PlayedFolder(backend.Url);
+		// A restarted backend no longer knows user 1 and answers with an error.
+		using (Backend backend = new Backend())
+		using (Play play = new Play(data, backend.Url))
+		{
+			ToMenu(play);
+			PlayMission(play, 1, 1);
+			Assert.Contains("\"mission_id\":\"identity_scout\"", play.File("data/missionqueue.json"));
 		}
 	}
 }

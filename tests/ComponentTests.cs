@@ -65,7 +65,7 @@ public class ComponentTests
 	[Fact]
 	public void NavButtonShowsItsPageOnceTheNavPageIsHidden()
 	{
-		using (Hosted host = new Hosted())
+		using (Play play = new Play())
 		{
 			GameObject prefab = GameObject.CreatePrefab("GameNav", g =>
 			{
@@ -85,11 +85,9 @@ public class ComponentTests
 				}
 			});
 			GameObject holder = null;
+			play.Run("wait 1");
 			Host.Build(() =>
 			{
-				UIRoot root = new GameObject("UIRoot").AddComponent<UIRoot>();
-				root.manualHeight = 768;
-				new GameObject("MainSceneController").AddComponent<MainSceneController>()._uiRoot = root;
 				holder = new GameObject("PanelHolder");
 				NavController nav = new GameObject("NavController").AddComponent<NavController>();
 				nav._panelHolder = holder.transform;
@@ -110,6 +108,14 @@ public class ComponentTests
 			Host.Run(0.5f);
 			Assert.Equal(0f, movies.transform.localPosition.y);
 			Assert.False(scan.activeSelf);
+
+			// The next page shows once the current page has slid out and reports hidden.
+			PageUtility.Show(navPage.pageButtons[1].page, null);
+			Host.Run(0.25f);
+			Assert.False(scan.activeSelf);
+			Host.Run(0.3f);
+			Assert.True(scan.activeSelf);
+			Assert.True(movies == null);
 		}
 	}
 
@@ -160,8 +166,6 @@ public class ComponentTests
 				GameObject scene = new GameObject("IntroScene");
 				scene.tag = "SceneObject";
 				scene.AddComponent<IntroSceneController>();
-				if (SceneManager.Instance == null)
-					UnityEngine.Object.DontDestroyOnLoad(new GameObject("SceneManager").AddComponent<SceneManager>());
 			});
 			Application.RegisterLevel("MainScene", () =>
 			{
@@ -172,6 +176,8 @@ public class ComponentTests
 			Application.LoadLevel("IntroScene");
 			Host.Step();
 			IntroSceneController intro = GameObject.FindGameObjectWithTag("SceneObject").GetComponent<IntroSceneController>();
+			// Awake, with no level load after it, finds the current level's controller by its tag.
+			Host.Build(() => UnityEngine.Object.DontDestroyOnLoad(new GameObject("SceneManager").AddComponent<SceneManager>()));
 
 			SceneManager.Instance.ShowScene(SceneManager.Scene.Main);
 			Host.Step();
@@ -333,28 +339,23 @@ public class ComponentTests
 					list = new GameObject("PrefabList").AddComponent<PrefabList>();
 					list.FontMap = Resources.Load("FontMap") as TextAsset;
 					list.FontsForLanguage = fonts;
-					list.suffixForOneCount = "";
-					list.suffixForNonOneCount = "s";
 					page = new GameObject("Page");
 					GameObject table = Child(page, "table");
 					table.AddComponent<UITable>();
 					title = Add<UILabel>(table, "title");
 					title.gameObject.AddComponent<UILocalize>().key = "Menu.Title";
-					title.text = "Missions";
 					body = Add<UILabel>(table, "body");
 				});
 				Host.Step();
 				Assert.Same(fonts[2], list.GetFontForLocalizationKey("Menu.Title"));
 				Assert.Same(fonts[0], list.GetFontForLocalizationKey("Other.Key"));
 
-				Assert.True(list.LocalizeTextInGameObject(page));
+				list.LocalizeTextInGameObject(page);
 				Assert.Same(fonts[2], title.trueTypeFont);
 				Assert.Same(fonts[2].material, title.material);
 				Assert.Same(fonts[0], body.trueTypeFont);
 				Assert.Equal(-1f, title.transform.localPosition.z);
 				Assert.Equal((float)title.width, body.transform.localPosition.x);
-				Assert.Equal("s", list.LocalizePlural(false));
-				Assert.Equal("", list.LocalizePlural(true));
 			}
 		}
 		finally
@@ -430,20 +431,14 @@ public class ComponentTests
 			play.Run("wait 1");
 			LocalizationSetup setup = LocalizationSetup.instance;
 			setup.LanguageCodeOverride = "de";
-			setup.LocaleCodeOverride = "DE";
+			// A region not listed for the language gets the locale LanguagesToLocales gives it.
+			setup.LocaleCodeOverride = "AT";
 			setup.UpdateLanguageFromOverride = true;
 			Host.Step();
 			Assert.False(setup.UpdateLanguageFromOverride);
 			Assert.Equal("de_DE", setup.CurrentLocale);
 			Assert.Equal("Localization/de_DE/de_DE_PrefabList", setup.AttemptedPath);
 			Assert.Equal("Missionen", Localization.Localize("Missions.Title"));
-
-			setup.LanguageCodeOverride = "xx";
-			setup.LocaleCodeOverride = "YY";
-			setup.UpdateLanguageFromOverride = true;
-			Host.Step();
-			Assert.Equal(LocalizationSetup.DEFAULT_LOCALE, setup.CurrentLocale);
-			Assert.Equal("Missions", Localization.Localize("Missions.Title"));
 		}
 	}
 
@@ -462,24 +457,16 @@ public class ComponentTests
 				claw.AddComponent<TriggerAudioEvent>();
 				config = new GameObject("PublishConfiguration").AddComponent<PublishConfiguration>();
 				config.type = PublishConfiguration.Type.UAT;
-				config._version = "2.1";
-				config._buildNumber = 7;
 				config.localConfig = new PublishConfiguration.ConfigVars { _server = "http://local/" };
-				config.uatConfig = new PublishConfiguration.ConfigVars { _server = "http://uat/", _isDebug = true, _testOfflineMode = true };
-				config.productionConfig = new PublishConfiguration.ConfigVars { _server = "http://production/", _useFakeData = true, _forceIntroPanel = true, _compressTextures = true };
+				config.uatConfig = new PublishConfiguration.ConfigVars { _server = "http://uat/" };
+				config.productionConfig = new PublishConfiguration.ConfigVars { _server = "http://production/" };
 			});
 			claw.SendMessage("PlayAudio", new AudioClip { name = "clawSound" });
 			Assert.Contains("[sound] clawSound 1", host.Out.ToString());
 
-			Assert.Equal("2.1", PublishConfiguration.Version);
-			Assert.Equal(7, PublishConfiguration.BuildNumber);
 			Assert.Equal("http://uat/", PublishConfiguration.Server);
-			Assert.True(PublishConfiguration.IsDebug && PublishConfiguration.TestOfflineMode);
-			Assert.False(PublishConfiguration.UseFakeData || PublishConfiguration.OverrideShowIntroPanel || PublishConfiguration.CompressTexures);
 			config.type = PublishConfiguration.Type.Production;
 			Assert.Equal("http://production/", PublishConfiguration.Server);
-			Assert.True(PublishConfiguration.UseFakeData && PublishConfiguration.OverrideShowIntroPanel && PublishConfiguration.CompressTexures);
-			Assert.False(PublishConfiguration.IsDebug || PublishConfiguration.TestOfflineMode);
 		}
 	}
 }

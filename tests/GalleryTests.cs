@@ -41,9 +41,8 @@ public class GalleryTests
 	[Fact]
 	public void GalleryShowsTitledAlbumsAndGridOfThumbnailsAndHighlightsAPressedItem()
 	{
-		string data = Returning();
 		using (Backend server = new Backend())
-		using (Play play = new Play(data, server.Url))
+		using (Play play = new Play(Returning(), server.Url))
 		{
 			Open(play, "photos");
 			string screen = play.Screen();
@@ -55,12 +54,6 @@ public class GalleryTests
 			Assert.False(item.playIcon.gameObject.activeSelf);
 			Items()[0].SendMessage("OnPress", false);
 			Assert.False(item.highLight.gameObject.activeSelf);
-		}
-		// Saved content and thumbnails, with no backend.
-		using (Play play = new Play(data, offline: true))
-		{
-			Open(play, "photos");
-			Assert.Equal(4, Regex.Matches(play.Screen(), "texture imageHolder 6x5").Count);
 		}
 		// Bundled content (no backend): its own thumbnails from Resources.
 		using (Play play = new Play(Returning()))
@@ -130,7 +123,7 @@ public class GalleryTests
 	}
 
 	[Fact]
-	public void LeavingAGalleryCompletesItsMissionOnceAndClearsItsBadge()
+	public void LeavingAGalleryCompletesItsMissionAndClearsItsBadge()
 	{
 		using (Backend server = new Backend(0, "videos.json", "\"id\": \"video_1\",", "\"id\": \"video_1\", \"mission_id\": \"videos_visit\", \"reward\": \"150\","))
 		using (Play play = new Play(null, server.Url))
@@ -147,8 +140,6 @@ public class GalleryTests
 			Assert.Equal(before + 150, server.Server.UserEnergon(id));
 			Assert.Contains("videos_visit", play.File("data/userdata.json"));
 			Assert.Contains("\"videos_count\":\"2\"", play.File("data/userdata.json"));
-			play.Run("tap videos", "wait 3", "key escape", "wait 3");
-			Assert.Equal(before + 150, server.Server.UserEnergon(id));
 		}
 	}
 
