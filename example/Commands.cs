@@ -12,11 +12,10 @@ public class Commands
 {
 	private TextWriter _output;
 
-	/// <summary>Where show and errors go; Console.Out (as it is at the time) when not set.</summary>
+	/// <summary>Where show and errors go; Console.Out (as it is at the time) when none was given.</summary>
 	public TextWriter Output
 	{
 		get { return _output ?? Console.Out; }
-		set { _output = value; }
 	}
 
 	public Commands(TextWriter output = null)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Application (data path, URLs, levels, reachability, log event),
+// Stand-in for the Unity engine's Application (data path, URLs, levels, reachability),
 // PlayerPrefs (kept in prefs.json under persistentDataPath), Screen, Debug, Handheld and the
 // script attributes.
 using System;
@@ -11,16 +11,12 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
 		static readonly List<KeyValuePair<string, Action>> levels = new List<KeyValuePair<string, Action>>();
 		static int pendingLevel = -1;
 
 		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-persistent-data");
 		public static string loadedLevelName { get; private set; } = "";
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-
-		public static event LogCallback logMessageReceived;
 
 		/// <summary>Host: the builder of a level that LoadLevel(name) builds.</summary>
 		public static void RegisterLevel(string name, Action build)
@@ -61,7 +57,6 @@ namespace UnityEngine
 		{
 			string text = message == null ? "Null" : message.ToString();
 			Console.Error.WriteLine(type == LogType.Log ? text : type + ": " + text);
-			logMessageReceived?.Invoke(text, "", type);
 		}
 
 		internal static void Reset()
@@ -76,17 +71,14 @@ namespace UnityEngine
 	public enum NetworkReachability
 	{
 		NotReachable,
-		ReachableViaCarrierDataNetwork,
 		ReachableViaLocalAreaNetwork
 	}
 
 	public enum LogType
 	{
 		Error,
-		Assert,
 		Warning,
-		Log,
-		Exception
+		Log
 	}
 
 	public static class Debug
@@ -176,18 +168,12 @@ namespace UnityEngine
 
 	public enum FullScreenMovieControlMode
 	{
-		Full,
-		Minimal,
-		CancelOnInput,
-		Hidden
+		CancelOnInput
 	}
 
 	public enum FullScreenMovieScalingMode
 	{
-		None,
-		AspectFit,
-		AspectFill,
-		Fill
+		AspectFit
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

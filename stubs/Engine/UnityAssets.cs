@@ -106,7 +106,6 @@ namespace UnityEngine
 
 	public enum TextureWrapMode
 	{
-		Repeat,
 		Clamp
 	}
 

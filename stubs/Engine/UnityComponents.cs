@@ -93,8 +93,6 @@ namespace UnityEngine
 
 	public sealed class AudioSource : Component
 	{
-		public float volume { get; set; } = 1f;
-
 		/// <summary>Prints "[sound] clip volumeScale".</summary>
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
 		{

@@ -77,7 +77,6 @@ namespace UnityEngine
 			public bool dead, endOfFrame;
 			public int frame;
 			public float until;
-			public WWW www;
 		}
 
 		internal sealed class Timer
@@ -155,7 +154,6 @@ namespace UnityEngine
 				}
 				r.frame = Host.frame;
 				r.until = y is WaitForSeconds w ? Time.time + w.seconds : 0f;
-				r.www = y as WWW;
 				r.endOfFrame = y is WaitForEndOfFrame;
 				if (r.endOfFrame && Host.inEndPhase)
 					r.frame++;
@@ -170,7 +168,7 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++)
 			{
 				Routine r = routines[i];
-				if (!r.dead && !r.endOfFrame && Host.frame > r.frame && Time.time >= r.until - 1e-4f && (r.www == null || r.www.isDone))
+				if (!r.dead && !r.endOfFrame && Host.frame > r.frame && Time.time >= r.until - 1e-4f)
 					Advance(r);
 			}
 			foreach (Timer t in invokes.ToArray())

@@ -23,8 +23,6 @@ namespace UnityEngine
 		static readonly List<Object> destroyQueue = new List<Object>();
 		static readonly Dictionary<(Type, string), MethodInfo[]> methods = new Dictionary<(Type, string), MethodInfo[]>();
 
-		public static float Time { get { return time; } }
-
 		/// <summary>Live root objects (not prefabs, not destroyed) in creation order.</summary>
 		public static IEnumerable<GameObject> Roots
 		{
@@ -306,7 +304,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27
 	}
 }
