@@ -85,6 +85,7 @@ public class ComponentTests
 				}
 			});
 			GameObject holder = null;
+			// Past the intro page's Start, which makes it PageUtility's current page, so the nav page takes that place.
 			play.Run("wait 1");
 			Host.Build(() =>
 			{
