@@ -458,6 +458,16 @@ public class DataManager : MonoBehaviour
 		SaveMissionCompleteQueue();
 	}
 
+	/// <summary>Takes the missions that a request carried, and that the backend accepted, off the queue.</summary>
+	public void RemoveFromMissionCompleteQueue(ArrayList sent)
+	{
+		foreach (object entry in sent)
+		{
+			MissionCompleteQueue.Remove(entry);
+		}
+		SaveMissionCompleteQueue();
+	}
+
 	public void ClearMissionCompleteQueue()
 	{
 		MissionCompleteQueue.Clear();

@@ -140,6 +140,14 @@ public class GalleryItem : MonoBehaviour
     {
         loader.OnImageLoaded -= HandleOnImageLoaded;
         Destroy(loader);
+        // An image that neither the server nor the cache has leaves the tile empty; it still
+        // counts as loaded, so the tiles after it load.
+        if (tex == null)
+        {
+            _loader.SetActive(false);
+            ImageLoaded = true;
+            return;
+        }
         ProcessImage(tex);
     }
     

@@ -125,7 +125,8 @@ public class GalleryPageController : PageController {
 		_itemWidth = width / _columnCount;
 		_itemHeight = defaultDimens.y;
 		
-		// The handler unsubscribes itself in OnDataReceived, so each load fires it at most once.
+		// The handler unsubscribes itself in OnDataReceived (or OnDestroy), so each load fires it
+		// at most once.
 		DataManager.Instance.OnDataLoaded += OnDataReceived;
 		
 		switch(type) {
@@ -477,6 +478,9 @@ public class GalleryPageController : PageController {
 	}
 
 	void OnDestroy() {
+		// A page left before its data arrived stops listening for it.
+		DataManager.Instance.OnDataLoaded -= OnDataReceived;
+
 		if(_serverHandler != null) {
 			Destroy(_serverHandler);
 			_serverHandler = null;

@@ -91,9 +91,9 @@ public class ImageLoader : MonoBehaviour
 			Debug.Log("path: " + path);
 			Debug.Log("error loading image. msg: " + www.error);
 			
-			// On a download error the entry's presence alone triggers the local load, without
-			// checking the version or that the file exists.
-			if(storedImages.ContainsKey(name))
+			// On a download error a stored entry whose file still exists is loaded, whatever its
+			// version.
+			if(storedImages.ContainsKey(name) && File.Exists(MakeLocalPath(name)))
 			{
 				LoadLocal(MakeLocalPath(name));
 			}

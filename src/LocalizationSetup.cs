@@ -70,8 +70,8 @@ public class LocalizationSetup : MonoBehaviour
 
        // If no prefab exists at that path, Load returns null and the Instantiate call fails.
        GameObject localizedPrefabInstance = Instantiate(_localizedPrefabList) as GameObject;
-       // The instance is kept across scene loads; calling SetLocale again adds another instance
-       // rather than replacing the earlier one.
+       // The instance is kept across scene loads; when SetLocale runs again, the new instance's
+       // PrefabList destroys the earlier one in its Awake.
        DontDestroyOnLoad(localizedPrefabInstance);
       
       // Change the NGUI localization strings dictionary

@@ -29,10 +29,12 @@ public class PageUtility : MonoBehaviour
         // Hide current before showing new page.
         if(_currentPage != null)
         {
-            // The next page is kept until the current page raises OnHide.
+            // The next page is kept until the current page raises OnHide; a hide already under
+            // way (a next page is waiting) is not started again.
+            bool hiding = _nextPage != null;
             _nextPage = page;
             _nextPageInitObject = initObject;
-            Hide();
+            if(!hiding) Hide();
         } 
         else 
         {

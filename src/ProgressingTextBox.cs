@@ -82,6 +82,7 @@ public class ProgressingTextBox : MonoBehaviour {
 	}
 	
 	void OnDestroy() {
+		AnimationEvents.Instance.OnAnimationEvent -= HandleOnAnimationEvent;
 		EventDelegate.Remove(nextButton.onClick, OnButtonClick);
 		EventDelegate.Remove(backButton.onClick, OnButtonClick);
 	}

@@ -16,13 +16,11 @@ public class SceneManager : MonoBehaviour {
 	private Scene _nextScene = Scene.Null;
 	private AbstractSceneController _currentSceneController;
 
-	/// <summary>
-	/// Only Intro and Main have level names; showing BotBuilder would look up a null level name.
-	/// </summary>
 	public SceneManager() {
 		Hashtable table = new Hashtable();
 		table.Add(Scene.Intro, "IntroScene");
 		table.Add(Scene.Main, "MainScene");
+		table.Add(Scene.BotBuilder, "BotBuilderScene");
 		_sceneTable = table;
 	}
 	
@@ -56,8 +54,12 @@ public class SceneManager : MonoBehaviour {
 		
 		//find the scene controller in scene
 		GameObject obj = GameObject.FindGameObjectWithTag("SceneObject");
-		// Throws if no object tagged SceneObject exists in the starting level.
-		_currentSceneController = obj.GetComponent<AbstractSceneController>();
+		// A starting level without a SceneObject leaves no controller, as OnLevelWasLoaded does.
+		if(null == obj) {
+			_currentScene = Scene.Null;
+		} else {
+			_currentSceneController = obj.GetComponent<AbstractSceneController>();
+		}
 	}
 	
 	public void ShowScene(Scene scene) {

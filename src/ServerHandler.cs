@@ -125,8 +125,7 @@ public class ServerHandler : MonoBehaviour
 	public const string SERVER_METHOD_TOYS = "GetToys";
 	
 	/// <summary>
-	/// Only one request is tracked at a time; starting a second call overwrites this reference and
-	/// the first can no longer be disposed by StopAllCalls.
+	/// The latest request, for StopAllCalls; each CallServer reads and disposes its own request.
 	/// </summary>
 	public WWW _www;
 
@@ -222,7 +221,8 @@ public class ServerHandler : MonoBehaviour
 			// only send to server if user is registered...
 			if (DataManager.User.IsRegistered) 
 			{
-				ArrayList args = DataManager.MissionCompleteQueue;
+				// A copy, so the reply takes off the queue only the missions this request carried.
+				ArrayList args = new ArrayList(DataManager.MissionCompleteQueue);
 			
 				// build the table that will send mission data to the server
 				Hashtable missionTable = new Hashtable();
@@ -476,26 +476,27 @@ public class ServerHandler : MonoBehaviour
 		{
 			headers = WWWHeaders.AddAuthorizationHeader(form.headers, WWWHeaders.UAT_USERNAME, WWWHeaders.UAT_PASSWORD);
 		}
-		_www = new WWW(url, form.data, headers);
+		WWW www = new WWW(url, form.data, headers);
+		_www = www;
 		
-		// _www becomes null if StopAllCalls runs mid-request, which ends the wait without a
-		// response.
-		while(_www != null && !_www.isDone) 
+		// StopAllCalls stops this wait along with every other coroutine, without a response.
+		while(!www.isDone) 
 		{
 			yield return null;
 		}
 
-		if (_www != null) 
+		if (www != null) 
 		{
-			if (!string.IsNullOrEmpty(_www.error))
+			if (!string.IsNullOrEmpty(www.error))
 			{
-				Debug.Log("error: " + _www.error);
+				Debug.Log("error: " + www.error);
 				var errorHash = new Hashtable();
-				// A failed mission send dispatches nothing and leaves the queue intact for the
-				// next attempt.
+				// A failed mission send dispatches the local result and leaves the queue intact
+				// for the next attempt.
 				if (method == SERVER_COMPLETE_MISSION)
 				{
 					errorHash = GenerateMissionCompleteResult();
+					DispatchResponse(errorHash);
 				}
 				else
 				{
@@ -508,11 +509,11 @@ public class ServerHandler : MonoBehaviour
 			string decrypted = string.Empty;
 			try 
 			{
-				decrypted = crypto.Decrypt(Base64Decode(_www.text));
+				decrypted = crypto.Decrypt(Base64Decode(www.text));
 			} 
 			catch(System.Exception e) 
 			{
-				Debug.LogWarning("Bad Server Call " + _www.text);
+				Debug.LogWarning("Bad Server Call " + www.text);
 				Debug.LogWarning("exception is " + e);
 				var errorHash = GenerateErrorResponse(method);
 				DispatchResponse(errorHash);
@@ -522,12 +523,12 @@ public class ServerHandler : MonoBehaviour
 			// A reply that is not a JSON object yields null, which is still dispatched, so
 			// listeners must handle a null response.
 			Hashtable resultTable = MiniJSON.JsonDecode(decrypted) as Hashtable;
-			// The queue is cleared only by a reply that says success, so a reply that fails to
-			// decode or reports an error keeps the queued missions for the next send.
+			// Only a reply that says success takes the missions it was sent off the queue, so a
+			// reply that fails to decode or reports an error, and a mission queued meanwhile, stay
+			// for the next send.
 			if (method == SERVER_COMPLETE_MISSION && resultTable != null && resultTable[KEY_RESULT] as string == RESULT_SUCCESS)
 			{
-				// clear the queue on success.
-				DataManager.Instance.ClearMissionCompleteQueue();
+				DataManager.Instance.RemoveFromMissionCompleteQueue((ArrayList)data[KEY_MISSIONS]);
 			}
 
 			if (resultTable != null) resultTable.Add(KEY_SERVER_METHOD, method);
@@ -536,10 +537,10 @@ public class ServerHandler : MonoBehaviour
 		
 		// Reached on success and on the error and decode paths only through their early exits,
 		// which skip this disposal.
-		if(_www != null) 
+		if(www != null) 
 		{
-			_www.Dispose();
-			_www = null;
+			www.Dispose();
+			if (_www == www) _www = null;
 			
 			System.GC.Collect();
 		}

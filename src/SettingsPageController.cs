@@ -4,8 +4,8 @@ using System;
 using Data;
 
 /// <summary>
-/// Settings page: volume sliders, reset confirmation, help, credits and the privacy link, with home
-/// navigation.
+/// Settings page: volume sliders, reset confirmation, help, credits and the privacy and user
+/// agreement links, with home and back navigation.
 /// </summary>
 public class SettingsPageController : PageController 
 {
@@ -30,6 +30,8 @@ public class SettingsPageController : PageController
     /// EnableButtons set it again, so one action runs at a time.
     /// </summary>
     private bool            _buttonsEnabled = true;
+    /// <summary>Localisation key of the link that the leaving panel's yes opens.</summary>
+    private string          _leavingLink;
 
     ////////////////////////////////////////////////////////////////////////////////////////
 
@@ -105,12 +107,19 @@ public class SettingsPageController : PageController
     }
 
     /// <summary>
-    /// Both sliders call this, and every change is saved under the effects key and sent to the
-    /// effects volume.
+    /// Both sliders call this; each change is saved under that slider's key, and an effects change
+    /// is sent to the effects volume.
     /// </summary>
     private void HandleSliderChange()
     {
 		UISlider slider = UIProgressBar.current as UISlider;
+
+		// No music plays in the game, so the music volume is only kept for its slider.
+		if (slider == volume.musicSlider)
+		{
+			PlayerPrefs.SetFloat(KEY_VOLUME_MUSIC, slider.value);
+			return;
+		}
 
 		PlayerPrefs.SetFloat(KEY_VOLUME_SFX, slider.value);
 
@@ -133,9 +142,8 @@ public class SettingsPageController : PageController
 
             UIButton btn = UIButton.current;
             
-            // The back button is wired but matches nothing here, so tapping it locks
-            // _buttonsEnabled until the buttons are wired again.
-            if (btn.Equals(nav.homeButton))
+            // Back and home both leave the page for the menu it was opened from.
+            if (btn.Equals(nav.homeButton) || btn.Equals(nav.backButton))
             {
                 Hide();
                 TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_HOME_TOUCH, TrackingUtilWrapper.PAGE_SETTINGS, "home touch: " + TrackingUtilWrapper.PAGE_SETTINGS, string.Empty);
@@ -156,8 +164,6 @@ public class SettingsPageController : PageController
 
             UIButton btn = UIButton.current;
 
-            // The user agreement button reaches this handler and disables buttons but matches no
-            // branch.
             if (btn.Equals(settings.resetButton))
             {
                 resetPanel.panel.SetActive(true);
@@ -175,13 +181,16 @@ public class SettingsPageController : PageController
                 ShowPanel(MainSceneController.Panel.HelpPanel);
                 TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_SETTINGS_SELECTION, TrackingUtilWrapper.PAGE_SETTINGS, "help", string.Empty);
             }
-            else if(btn.Equals(settings.privacyPolicyButton))
+            else if(btn.Equals(settings.privacyPolicyButton) || btn.Equals(settings.userAgreementButton))
             {
+                // Both links leave the app through the same question; yes opens the tapped one.
+                bool privacy = btn.Equals(settings.privacyPolicyButton);
+                _leavingLink = privacy ? "Setting.PrivacyBody" : "Setting.UserAgreementBody";
                 leavingPanel.panel.SetActive(true);
                 EventDelegate.Add(leavingPanel.yesButton.onClick, HandleLeavingPanelClick);
                 EventDelegate.Add(leavingPanel.noButton.onClick, HandleLeavingPanelClick);
 
-				TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_SETTINGS_SELECTION, TrackingUtilWrapper.PAGE_SETTINGS, "privacy policy", string.Empty);
+				TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_SETTINGS_SELECTION, TrackingUtilWrapper.PAGE_SETTINGS, privacy ? "privacy policy" : "user agreement", string.Empty);
 			}
             else if(btn.Equals(settings.creditsButton))
             {
@@ -246,9 +255,8 @@ public class SettingsPageController : PageController
 
                 leavingPanel.panel.SetActive(false);
 
-                // The privacy link comes from localisation, so each language can point to its own
-                // page.
-                String link = Localization.Localize("Setting.PrivacyBody");
+                // The link comes from localisation, so each language can point to its own page.
+                String link = Localization.Localize(_leavingLink);
                 Application.OpenURL(link);
 			}
 			else if(btn == leavingPanel.noButton)

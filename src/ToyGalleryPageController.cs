@@ -37,6 +37,7 @@ public class ToyGalleryPageController : PageController
     private Vector3 _filterOffLocation;
     private bool _isFilterPanelOn = false;
     private bool _isFilterPanelAnimating = false;
+    private bool _isHiding = false;
 
     #endregion Vars
 
@@ -332,6 +333,8 @@ public class ToyGalleryPageController : PageController
         var btn = UIButton.current;
         // The button table holds album indexes, so this indexes _albums directly.
         int index = (int)_filterButtonTable[btn];
+        // The pass over the old album's items stops before BuildGrid replaces them.
+        StopAllCoroutines();
         BuildGrid(index);
         // BuildGrid may have returned early for the same album; LoadImages then runs again over
         // items that are already loaded.
@@ -342,10 +345,10 @@ public class ToyGalleryPageController : PageController
 
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape) && !_isHiding)
         {
             // Back closes the slide viewer first and leaves the page only when the viewer is not
-            // open.
+            // open; once the page is sliding out, back does nothing more.
             if (slideViewer.IsActive())
             {
                 Debug.Log("Escape/Back Slide");
@@ -385,6 +388,7 @@ public class ToyGalleryPageController : PageController
     public override void Hide()
     {
         Debug.Log("Toy Gallery Hide");
+        _isHiding = true;
 
         // Mission Check
         string missionId = string.Empty;

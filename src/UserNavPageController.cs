@@ -146,7 +146,7 @@ public class UserNavPageController : PageController
                 continue;
 
             Transform click = Instantiate(MissionButtonPrefab) as Transform;
-            click.SetParent(missionButtonHolder.transform, true);
+            click.SetParent(missionButtonHolder.transform, false);
             // Start position is replaced when the grid repositions its children.
             click.localPosition = new Vector3(0f, -((Screen.height * 0.5f) - 50f), 0f);
 

@@ -210,6 +210,14 @@ public class BackendTests
 				Assert.Equal(4, Count(play.Screen(), "texture imageHolder 6x5"));
 				Assert.Contains("error loading image", play.Log.ToString());
 			}
+			// A saved file that is gone leaves its thumbnail empty, and the ones after it still load.
+			File.Delete(Path.Combine(data, "images/thumb_photo_1.png"));
+			using (Play play = new Play(data, backend.Url))
+			{
+				ToMenu(play);
+				play.Run("tap photos", "wait 3");
+				Assert.Equal(3, Count(play.Screen(), "texture imageHolder 6x5"));
+			}
 		}
 	}
 

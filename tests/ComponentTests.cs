@@ -110,7 +110,9 @@ public class ComponentTests
 			Assert.Equal(0f, movies.transform.localPosition.y);
 			Assert.False(scan.activeSelf);
 
-			// The next page shows once the current page has slid out and reports hidden.
+			// The next page shows once the current page has slid out and reports hidden; a second
+			// tap while it slides out does not hide it again.
+			PageUtility.Show(navPage.pageButtons[1].page, null);
 			PageUtility.Show(navPage.pageButtons[1].page, null);
 			Host.Run(0.25f);
 			Assert.False(scan.activeSelf);
@@ -162,6 +164,13 @@ public class ComponentTests
 	{
 		using (Hosted host = new Hosted())
 		{
+			// With no SceneObject in the starting level there is no scene to hide, and any scene loads.
+			Application.RegisterLevel("BotBuilderScene", () => new GameObject("BotBuilderScene"));
+			Host.Build(() => new GameObject("SceneManager").AddComponent<SceneManager>());
+			SceneManager.Instance.ShowScene(SceneManager.Scene.BotBuilder);
+			Host.Step();
+			Assert.Equal("BotBuilderScene", Application.loadedLevelName);
+
 			Application.RegisterLevel("IntroScene", () =>
 			{
 				GameObject scene = new GameObject("IntroScene");

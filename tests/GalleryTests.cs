@@ -162,8 +162,10 @@ public class GalleryTests
 			Assert.Equal(off, panel.localPosition.y);
 			play.Run("tap itemPrefab(Clone)", "wait 1");
 			Assert.Contains("label _titleLabel: Raider figure\nlabel _textLabel: A jet with wings that fold into arms.", play.Screen());
-			play.Run("key escape", "wait 1", "key escape", "wait 3");
+			// Back pressed again while the page slides out does not leave it a second time.
+			play.Run("key escape", "wait 1", "key escape", "key escape", "wait 3");
 			Assert.Contains("label _energonAmountLabel: 200", play.Screen());
+			Assert.Single(Regex.Matches(play.Log.ToString(), "Toy Gallery Hide"));
 			Assert.Contains("toys_visit", play.File("data/userdata.json"));
 		}
 	}

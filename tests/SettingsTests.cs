@@ -32,7 +32,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void EffectsVolumeIsSavedPlayedAndKeptAfterARestart()
+	public void EachVolumeIsSavedUnderItsOwnKeyAndTheEffectsVolumeIsPlayed()
 	{
 		string data = Play.PlayedFolder();
 		using (Play play = new Play(data))
@@ -41,14 +41,14 @@ public class SettingsTests
 			string screen = play.Screen();
 			Assert.Contains("slider musicSlider 0.50\n", screen);
 			Assert.Contains("slider effectsSlider 1.00\n", screen);
-			play.Run("slide effectsSlider 0.3", "tap homeButton", "wait 2");
+			play.Run("slide effectsSlider 0.3", "slide musicSlider 0.8", "tap homeButton", "wait 2");
 			Assert.Contains("[sound] slideInSound 0.3", play.Run("tap _userNavButton", "wait 1"));
 		}
 		using (Play play = new Play(data))
 		{
 			Assert.Contains("[sound] scanSound 0.3", play.Run("wait 4"));
 			play.Run("tap _noButton", "wait 2", "tap _settingsButton", "wait 2");
-			Assert.Contains("slider effectsSlider 0.30\n", play.Screen());
+			Assert.Contains("slider musicSlider 0.80\nslider effectsSlider 0.30\n", play.Screen());
 		}
 	}
 
@@ -112,7 +112,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void PrivacyPolicyAsksThenOpensTheLinkOfThePlayersLanguage()
+	public void PrivacyPolicyAndUserAgreementAskThenOpenTheirLinkOfThePlayersLanguage()
 	{
 		CultureInfo before = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
@@ -130,6 +130,8 @@ public class SettingsTests
 				string output = play.Run("tap privacyPolicyButton", "wait 1", "tap yesButton", "wait 1");
 				Assert.Contains("[url] https://privacy.example/de_DE/", output);
 				Assert.DoesNotContain("yesButton", play.Screen());
+				output = play.Run("tap userAgreementButton", "wait 1", "tap yesButton", "wait 1");
+				Assert.Contains("[url] https://agreement.example/de_DE/", output);
 				play.Run("tap creditsButton", "wait 2");
 				Assert.Equal("Credits(Clone)", PanelName());
 			}
@@ -141,12 +143,14 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void HomeAndEscapeLeaveSettingsForTheMenu()
+	public void HomeBackAndEscapeLeaveSettingsForTheMenu()
 	{
 		using (Play play = new Play(Play.PlayedFolder()))
 		{
 			OpenSettings(play);
 			play.Run("tap homeButton", "wait 2");
+			AssertOnMenu(play);
+			play.Run("tap _settingsButton", "wait 2", "tap backButton", "wait 2");
 			AssertOnMenu(play);
 
 			// Escape leaves even while the reset question is open, and the question is gone next time.
