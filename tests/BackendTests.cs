@@ -6,7 +6,7 @@ using System.Threading;
 using Xunit;
 
 /// <summary>
-/// Issue 3: registration, content sync, mission completion and its queue, side totals, the image
+/// Registration, content sync, mission completion and its queue, side totals, the image
 /// cache, the update prompt and failures, played against the backend stand-in.
 /// </summary>
 public class BackendTests

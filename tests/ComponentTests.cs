@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 7: the components that the main scene does not use. Each test is the host: it builds the
+/// The components that the main scene does not use. Each test is the host: it builds the
 /// component's objects as a Unity scene would and drives the component's own code.
 /// </summary>
 public class ComponentTests

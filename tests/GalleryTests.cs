@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 5: photo, bio, video, more and toy galleries, the slide viewer, gallery prompts and the ad.</summary>
+/// <summary>Photo, bio, video, more and toy galleries, the slide viewer, gallery prompts and the ad.</summary>
 public class GalleryTests
 {
 	/// <summary>A returning player's data folder (profile saved, so no intro), with saved prompts if given.</summary>

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 4: the missions list, an identity mission, polls, prompts and the player panel.</summary>
+/// <summary>The missions list, an identity mission, polls, prompts and the player panel.</summary>
 public class MissionTests
 {
 	const string Scout = "button _missionSelectButtonPrefab(Clone)\nlabel _rewardLabel: 500\nlabel _missionNameLabel: Scout Sighted\nlabel _missionNumberLabel: Mission 1\nlabel _lockedLabel: ";

@@ -1,7 +1,7 @@
 using System.Globalization;
 using Xunit;
 
-/// <summary>Issue 6: the settings page, its help and credits pages, the privacy link and the reset.</summary>
+/// <summary>The settings page, its help and credits pages, the privacy link and the reset.</summary>
 public class SettingsTests
 {
 	/// <summary>A returning player's start, to the main page's menu, then the settings page.</summary>

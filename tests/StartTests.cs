@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 2: a new player starts, plays the intro to the main page, and comes back.</summary>
+/// <summary>A new player starts, plays the intro to the main page, and comes back.</summary>
 public class StartTests
 {
 	[Fact]
