@@ -168,7 +168,7 @@ public class MainPageController : PageController {
 		
 		if( _eyeIsAnimating ) {
 			TransitionController.SetAnimationState(
-				(TransitionController.State)( 9 + _eyeAnimationCounter ), // Hack, as we know which animation states refer to ambient eye animations
+				TransitionController.State.Eye_Ambient1 + _eyeAnimationCounter, // Hack, as we know which animation states refer to ambient eye animations
 				0
 			);
 
