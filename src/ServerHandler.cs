@@ -141,9 +141,8 @@ public class ServerHandler : MonoBehaviour
 	};
 
 	/// <summary>
-	/// Stops every coroutine on this component, including ones unrelated to server calls, then
-	/// releases the in-flight request so CallServer's wait loop sees null and exits without
-	/// dispatching.
+	/// Stops every coroutine on this component, including ones unrelated to server calls, so a
+	/// waiting CallServer ends without dispatching, then releases the latest request.
 	/// </summary>
 	public void StopAllCalls() 
 	{
