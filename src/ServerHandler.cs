@@ -668,14 +668,14 @@ public class ServerHandler : MonoBehaviour
 		
 		// Each album gets videoCount videos plus one extra entry that is itself a list of 10
 		// videos, e.g. 13 gives 14 items.
-		ArrayList videoList = GenerateVideoAlbum(videoCount);
-		videoList.Add(GenerateVideoAlbum(10));
+		ArrayList videoList = GenerateVideos(videoCount);
+		videoList.Add(GenerateVideos(10));
 		
 		videoCollection.Add(KEY_ITEMS, videoList);
 		return videoCollection;
 	}
 
-	private ArrayList GenerateVideoAlbum(int count)
+	private ArrayList GenerateVideos(int count)
 	{
 		ArrayList videos = new ArrayList();
 		for (int i = 0; i < count; i++) {
@@ -788,15 +788,15 @@ public class ServerHandler : MonoBehaviour
 	
 	private Hashtable GenerateBio()
 	{
-		var photo = new Hashtable();
-		photo.Add(KEY_ID, GenerateId(13));
-		photo.Add(KEY_VERSION, "9");
-		photo.Add(KEY_TYPE, TYPE_BIO);
-		photo.Add(KEY_TITLE, "Character Name");
-		photo.Add(KEY_COPY, "Decepticon\nLonger character description that will need to fit in the space designed or will need to scroll based on the length. Longer character description that will need to fit in the space designed or will need to scroll based on the length.Longer character description that will need to fit in the space designed or will need to scroll based on the length.");
-		photo.Add(KEY_SM_IMAGE, "http://videos.media.example/img/PUBLISHER_ID/201402/2683/PUBLISHER_ID_3147591336001_video-still-for-video-3113512298001.jpg?pubId=PUBLISHER_ID");
-		photo.Add(KEY_LG_IMAGE, "http://videos.media.example/img/PUBLISHER_ID/201402/2683/PUBLISHER_ID_3147591336001_video-still-for-video-3113512298001.jpg?pubId=PUBLISHER_ID");
-		return photo;
+		var bio = new Hashtable();
+		bio.Add(KEY_ID, GenerateId(13));
+		bio.Add(KEY_VERSION, "9");
+		bio.Add(KEY_TYPE, TYPE_BIO);
+		bio.Add(KEY_TITLE, "Character Name");
+		bio.Add(KEY_COPY, "Decepticon\nLonger character description that will need to fit in the space designed or will need to scroll based on the length. Longer character description that will need to fit in the space designed or will need to scroll based on the length.Longer character description that will need to fit in the space designed or will need to scroll based on the length.");
+		bio.Add(KEY_SM_IMAGE, "http://videos.media.example/img/PUBLISHER_ID/201402/2683/PUBLISHER_ID_3147591336001_video-still-for-video-3113512298001.jpg?pubId=PUBLISHER_ID");
+		bio.Add(KEY_LG_IMAGE, "http://videos.media.example/img/PUBLISHER_ID/201402/2683/PUBLISHER_ID_3147591336001_video-still-for-video-3113512298001.jpg?pubId=PUBLISHER_ID");
+		return bio;
 	}
 	
 	private Hashtable GenerateRandomMission(int id) {
