@@ -281,7 +281,7 @@ public class NotificationManager : MonoBehaviour {
 		
 		Notification notification = null;
 		bool available = false;
-		bool listComplete = false;
+		bool anyIncomplete = false;
 
         // Need to know connection status, so we can filter out server datasource notifications.
         DataManager.UpdateConnectionStatus();
@@ -305,10 +305,9 @@ public class NotificationManager : MonoBehaviour {
             }
 
 			if (notification.Completed == false) {
-				// Despite its name, this flag is set when at least one notification that passed
-				// the filter is still incomplete, so resetting the viewed flags can bring
-				// something back.
-				listComplete = true;
+				// At least one notification that passed the filter is still incomplete, so
+				// resetting the viewed flags can bring something back.
+				anyIncomplete = true;
 			}
 
 			// If it hasn't been viewed, and not completed, show it.
@@ -328,7 +327,7 @@ public class NotificationManager : MonoBehaviour {
 		}
 
 		// If not available, try resetting viewed values.
-		if (available == false && listComplete == true) {
+		if (available == false && anyIncomplete == true) {
 			foreach(Notification n in _notificationList) {
 				n.SetViewed (false);
 			}
