@@ -158,13 +158,13 @@ public class GalleryItem : MonoBehaviour
     /// </summary>
     void ProcessImage(Texture2D tex)
     {
-        float comparison1 = Size.x / Size.y;
-        float comparison2 = (float)tex.width / (float)tex.height;
+        float tileAspect = Size.x / Size.y;
+        float textureAspect = (float)tex.width / (float)tex.height;
         float width;
         float height;
         int startX;
         int startY;
-        if(comparison2 > comparison1)
+        if(textureAspect > tileAspect)
         {
             height = tex.height;
             width = tex.height * Size.x/Size.y;
