@@ -155,17 +155,17 @@ public class Mission2ResultCorrect : AbstractMissionSection {
 		Destroy (loader);
 		imageTexture.mainTexture = tex;
 		HideLoader ();
-		string verticalAlignment = "center";
+		string alignment = "center";
 		// Only these two mission ids use a non-centred alignment; every other id is centred.
 		if (_data.Id == "identity_weaponry_sword")
 		{
-			verticalAlignment = "right";
+			alignment = "right";
 		}
 		else if (_data.Id == "identity_weaponry_stinger")
 		{
-			verticalAlignment = "left";
+			alignment = "left";
 		}
-		ResizeImage (imageTexture, verticalAlignment);
+		ResizeImage (imageTexture, alignment);
 	}
 	
 	void OnDestroy ()
