@@ -115,12 +115,12 @@ public class PollMission : MonoBehaviour, IMission {
 			
 			// The slide distance is 1.2 times the scaled UI width, so the section ends fully off
 			// screen; for a 1000 width it moves 1200.
-			int screenWidth = Mathf.RoundToInt (MainSceneController.Instance.GetScaledUIWidth () * 1.2f);
+			int slideAmount = Mathf.RoundToInt (MainSceneController.Instance.GetScaledUIWidth () * 1.2f);
 			// Going forward slides out to the left, going back slides out to the right.
 			if (_previousStep < _currentStep) {
-				targetPosition.x -= screenWidth;
+				targetPosition.x -= slideAmount;
 			} else {
-				targetPosition.x += screenWidth;
+				targetPosition.x += slideAmount;
 			}
 
 			_slideTween = TweenPosition.Begin (_currentSection.gameObject, 0.3f, targetPosition);
@@ -162,8 +162,8 @@ public class PollMission : MonoBehaviour, IMission {
 		
 		Vector3 targetPosition = _currentSection.localPosition;
 		
-		int screenWidth = Mathf.RoundToInt (MainSceneController.Instance.GetScaledUIWidth () * 1.2f);
-		int offsetX = screenWidth;
+		int slideAmount = Mathf.RoundToInt (MainSceneController.Instance.GetScaledUIWidth () * 1.2f);
+		int offsetX = slideAmount;
 		// The new section enters from the side opposite the exit: from the right going forward,
 		// from the left going back.
 		if (_previousStep > _currentStep) {
