@@ -63,18 +63,18 @@ public class PollResult : AbstractMissionSection {
 
             string imageUrl = _data.Answer0Images["full"] as string;
 
-            string trackingId = "answer_0_imagefull_" + _data.Id;
+            string imageName = "answer_0_imagefull_" + _data.Id;
             
             // Any index other than 1 or 2 falls back to answer 0's image.
             if(DataManager.PollAnswerIndex == 1)
             {
                 imageUrl = _data.Answer1Images["full"] as string;
-                trackingId = "answer_1_imagefull_" + _data.Id;
+                imageName = "answer_1_imagefull_" + _data.Id;
             }
             else if(DataManager.PollAnswerIndex == 2)
             {
                 imageUrl = _data.Answer2Images["full"] as string;
-                trackingId = "answer_2_imagefull_" + _data.Id;
+                imageName = "answer_2_imagefull_" + _data.Id;
             }
             
             Debug.Log("imageUrl is "+imageUrl);
@@ -82,7 +82,7 @@ public class PollResult : AbstractMissionSection {
             ImageLoader loader = gameObject.AddComponent<ImageLoader>();
             loader.OnImageLoaded += HandleOnImageLoaded;
 
-			loader.LoadImage(imageUrl, _data.Version, trackingId);
+			loader.LoadImage(imageUrl, _data.Version, imageName);
             
             
         }
