@@ -93,9 +93,9 @@ public class UserNavPageController : PageController
             }
             else
             {
-                MissionButtonController mData = src.gameObject.GetComponent<MissionButtonController>();
-                DispatchDataEvent(mData.Data);
-                TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_MISSION_SELECT, TrackingUtilWrapper.PAGE_INFO_PANEL, mData.Data.TrackingId, string.Empty);
+                MissionButtonController missionButton = src.gameObject.GetComponent<MissionButtonController>();
+                DispatchDataEvent(missionButton.Data);
+                TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_MISSION_SELECT, TrackingUtilWrapper.PAGE_INFO_PANEL, missionButton.Data.TrackingId, string.Empty);
             }
         }
     }
