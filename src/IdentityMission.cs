@@ -116,13 +116,13 @@ public class IdentityMission : MonoBehaviour, IMission {
 			Vector3 nextPosition = _currentSection.localPosition;
 			// Sliding by 1.2 times the width puts the section fully off screen. Going forward
 			// moves it left, going back moves it right.
-			int slideAmount = Mathf.RoundToInt(MainSceneController.Instance.GetScaledUIWidth() * 1.2f);
+			int slideAmount = Mathf.RoundToInt(MainSceneController.Instance.GetScaledUIWidth() * PageController.SLIDE_OFFSET_MULTIPLIER);
 			if(_previousStep < _currentStep) {
 				nextPosition.x -= slideAmount;
 			} else {
 				nextPosition.x += slideAmount;
 			}
-			_slideTween = TweenPosition.Begin(_currentSection.gameObject, 0.3f, nextPosition);
+			_slideTween = TweenPosition.Begin(_currentSection.gameObject, PageController.SLIDE_TIME, nextPosition);
 			EventDelegate.Add(_slideTween.onFinished, OnSlideOutComplete);
 		} else {
 			// The first step has nothing to slide out.
@@ -167,7 +167,7 @@ public class IdentityMission : MonoBehaviour, IMission {
 		_currentMission.Init(Data);
 
 		Vector3 nextPosition = _currentSection.localPosition;
-		int slideAmount = Mathf.RoundToInt(MainSceneController.Instance.GetScaledUIWidth() * 1.2f);
+		int slideAmount = Mathf.RoundToInt(MainSceneController.Instance.GetScaledUIWidth() * PageController.SLIDE_OFFSET_MULTIPLIER);
 		int offset = slideAmount;
 		// Enters from the right going forward and from the left going back.
 		if(_previousStep > _currentStep) {
@@ -176,7 +176,7 @@ public class IdentityMission : MonoBehaviour, IMission {
 		_currentSection.localPosition = new Vector3(nextPosition.x + offset, nextPosition.y, nextPosition.z);
 		Debug.Log ("sliding in " + _currentSection);
 
-		_slideTween = TweenPosition.Begin(_currentSection.gameObject, 0.3f, nextPosition);
+		_slideTween = TweenPosition.Begin(_currentSection.gameObject, PageController.SLIDE_TIME, nextPosition);
 		EventDelegate.Add(_slideTween.onFinished, OnSlideInComplete);
 	}
 

@@ -8,8 +8,8 @@ public abstract class PageController : MonoBehaviour
 {
     public const float      SLIDE_TIME              = 0.3f;
     /// <summary>
-    /// Slide distance as a fraction of the scaled UI height; 1.2 moves the page fully off screen
-    /// with margin.
+    /// Slide distance as a fraction of the scaled UI height (width for a sideways slide); 1.2
+    /// moves the page fully off screen with margin.
     /// </summary>
     public const float      SLIDE_OFFSET_MULTIPLIER = 1.2f; 
 

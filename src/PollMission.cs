@@ -115,7 +115,7 @@ public class PollMission : MonoBehaviour, IMission {
 			
 			// The slide distance is 1.2 times the scaled UI width, so the section ends fully off
 			// screen; for a 1000 width it moves 1200.
-			int slideAmount = Mathf.RoundToInt (MainSceneController.Instance.GetScaledUIWidth () * 1.2f);
+			int slideAmount = Mathf.RoundToInt (MainSceneController.Instance.GetScaledUIWidth () * PageController.SLIDE_OFFSET_MULTIPLIER);
 			// Going forward slides out to the left, going back slides out to the right.
 			if (_previousStep < _currentStep) {
 				targetPosition.x -= slideAmount;
@@ -123,7 +123,7 @@ public class PollMission : MonoBehaviour, IMission {
 				targetPosition.x += slideAmount;
 			}
 
-			_slideTween = TweenPosition.Begin (_currentSection.gameObject, 0.3f, targetPosition);
+			_slideTween = TweenPosition.Begin (_currentSection.gameObject, PageController.SLIDE_TIME, targetPosition);
 			EventDelegate.Add (_slideTween.onFinished, OnSlideOutComplete);
 		} else {
 			Debug.Log ("skipping out slide");
@@ -162,7 +162,7 @@ public class PollMission : MonoBehaviour, IMission {
 		
 		Vector3 targetPosition = _currentSection.localPosition;
 		
-		int slideAmount = Mathf.RoundToInt (MainSceneController.Instance.GetScaledUIWidth () * 1.2f);
+		int slideAmount = Mathf.RoundToInt (MainSceneController.Instance.GetScaledUIWidth () * PageController.SLIDE_OFFSET_MULTIPLIER);
 		int offsetX = slideAmount;
 		// The new section enters from the side opposite the exit: from the right going forward,
 		// from the left going back.
@@ -172,7 +172,7 @@ public class PollMission : MonoBehaviour, IMission {
 
 		_currentSection.localPosition = new Vector3 (targetPosition.x + offsetX, targetPosition.y, targetPosition.z);
 		Debug.Log ("sliding in " + _currentSection);
-		_slideTween = TweenPosition.Begin (_currentSection.gameObject, 0.3f, targetPosition);
+		_slideTween = TweenPosition.Begin (_currentSection.gameObject, PageController.SLIDE_TIME, targetPosition);
 		EventDelegate.Add (_slideTween.onFinished, OnSlideInComplete);
 	}
 	
