@@ -24,13 +24,13 @@ public class AbstractMissionSection : MonoBehaviour {
 		int h = 493;
 
 		// target screen height
-		int W = MainSceneController.Instance.GetScaledUIHeight() - 80 - 80;
+		int out_h = MainSceneController.Instance.GetScaledUIHeight() - 80 - 80;
 
-		float kh = W / (float)h;
+		float kh = out_h / (float)h;
 		int out_w = Mathf.RoundToInt(w * kh);
 
 		ImageHolder.width = out_w;
-		ImageHolder.height = W;
+		ImageHolder.height = out_h;
 		if(align == "center") {
 			ImageHolder.gameObject.transform.localPosition = new Vector3(0, 0, 0);
 		} else if(align == "right") {
