@@ -41,10 +41,9 @@ public class EnterInitialsIntroController : IntroSection
 		_leftCenter = leftScroller.gameObject.GetComponentInChildren<UICenterOnChild>();
 		_rightCenter = rightScroller.gameObject.GetComponentInChildren<UICenterOnChild>();
 		
-		// Random.Range with ints excludes the upper bound, so this gives 0 to 25. The 26 must
-		// match _letters.Length.
-		int leftLetterStartPos = Random.Range(0, 26);
-		int rightLetterStartPos = Random.Range(0, 26);
+		// Random.Range with ints excludes the upper bound, so this gives 0 to 25.
+		int leftLetterStartPos = Random.Range(0, _letters.Length);
+		int rightLetterStartPos = Random.Range(0, _letters.Length);
 		
 		GameObject leftObject = leftLetterObjects[leftLetterStartPos];
 		GameObject rightObject = rightLetterObjects[rightLetterStartPos];
