@@ -66,8 +66,8 @@ public class GameNavPageController : PageController
 
         // Handle Click
         UIButton button = UIButton.current;
-        PageButton pb2 = (PageButton)_buttonTable[button];
-        PageUtility.Show(pb2.page, null);
+        PageButton clickedPageButton = (PageButton)_buttonTable[button];
+        PageUtility.Show(clickedPageButton.page, null);
     }
 
     public enum Buttons
