@@ -119,7 +119,7 @@ public class TransitionController : MonoBehaviour
 		}
 		else if(state > State.Eye_Idle1)// ambient
 		{	
-			_eyeAnimator.SetInteger(PARAMETER_STATE,  (int)state -8 );
+			_eyeAnimator.SetInteger(PARAMETER_STATE,  state - State.Eye_Idle1 );
 			_eyeAnimator.SetTrigger(PARAMETER_TRIGGER);
 			
 		}
