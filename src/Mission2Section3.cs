@@ -53,15 +53,15 @@ public class Mission2Section3 : AbstractMissionSection {
 		string answerString = string.Empty;
 		if (button.Equals(button1)) {
 			answer = 0;
-			answerString = buttonLabel1.text.ToString();
+			answerString = buttonLabel1.text;
 		} else if (button.Equals(button2)) {
 			answer = 1;
-			answerString = buttonLabel2.text.ToString();
+			answerString = buttonLabel2.text;
 		} 
 		else
 		{
 			answer = 2;
-			answerString = buttonLabel3.text.ToString();
+			answerString = buttonLabel3.text;
 		}
 			
 		// Dispatches the zero-based index 0, 1 or 2 of the chosen answer.
