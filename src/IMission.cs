@@ -3,7 +3,7 @@
 /// </summary>
 public interface IMission
 {
-	event MissionEvents.MisisonEventHandler OnMissionEvent;
+	event MissionEvents.MissionEventHandler OnMissionEvent;
 
 	void Init(Data.MissionData data);
 	bool IsMoving();

@@ -6,7 +6,7 @@ using Data;
 
 public class IdentityMission : MonoBehaviour, IMission {
 
-	public event MissionEvents.MisisonEventHandler OnMissionEvent;
+	public event MissionEvents.MissionEventHandler OnMissionEvent;
 	
 	/// <summary>
 	/// Order matters: Next and Back step by one, and the slide direction compares these values.

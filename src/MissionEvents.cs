@@ -10,5 +10,5 @@ public class MissionEvents {
 	/// <summary>
 	/// Navigation requests a mission raises to whatever hosts it.
 	/// </summary>
-	public delegate void MisisonEventHandler(IMission mission, MissionEvent e);
+	public delegate void MissionEventHandler(IMission mission, MissionEvent e);
 }

@@ -36,7 +36,7 @@ public class PollMission : MonoBehaviour, IMission {
 	
 	public AudioClip correctSound;
 
-    public event MissionEvents.MisisonEventHandler OnMissionEvent;
+    public event MissionEvents.MissionEventHandler OnMissionEvent;
 
 	public Data.MissionData Data
     {
