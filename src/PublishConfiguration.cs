@@ -42,7 +42,7 @@ public class PublishConfiguration : UnityEngine.MonoBehaviour
 			get { return _testOfflineMode; }
 		}
 	
-		public bool ComplressTextures
+		public bool CompressTextures
 		{
 			get { return _compressTextures; }
 		}
@@ -102,9 +102,9 @@ public class PublishConfiguration : UnityEngine.MonoBehaviour
 		get { return Instance.Config.TestOfflineMode; }	
 	}
 	
-	public static bool CompressTexures
+	public static bool CompressTextures
 	{
-		get { return Instance.Config.ComplressTextures; }	
+		get { return Instance.Config.CompressTextures; }	
 	}
 	
 	public static PublishConfiguration Instance
