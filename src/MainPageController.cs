@@ -144,9 +144,9 @@ public class MainPageController : PageController {
 		toysNotificationIcon.SetCount( toyCount );
 		
 		// More
-		NotificationIconController moreNoticationIcon = _menuButtons.more.GetComponentInChildren<NotificationIconController>();
+		NotificationIconController moreNotificationIcon = _menuButtons.more.GetComponentInChildren<NotificationIconController>();
 		int moreCount = DataManager.MoreData.ItemCount - DataManager.User.MoreCount;
-		moreNoticationIcon.SetCount( moreCount );
+		moreNotificationIcon.SetCount( moreCount );
 	}
 
 	public void StartAmbientEyeAnimations() {
