@@ -10,7 +10,7 @@ namespace Data
 		public const string ENERGON_PATH = "data/energon.json";
 		public delegate void EnergonChangeEvent(long autobotEnergon, long decepticonEnergon);
 		
-		private const string KEY_ENERGON_DECEPTION = "energon_decepticon";
+		private const string KEY_ENERGON_DECEPTICON = "energon_decepticon";
 		private const string KEY_ENERGON_AUTOBOT = "energon_autobot";
 		
 		public EnergonData() {}
@@ -50,7 +50,7 @@ namespace Data
 		{
 			Hashtable hash = new Hashtable();
 			
-			hash.Add(KEY_ENERGON_DECEPTION, DecepticonEnergon.ToString());
+			hash.Add(KEY_ENERGON_DECEPTICON, DecepticonEnergon.ToString());
 			hash.Add(KEY_ENERGON_AUTOBOT, AutobotEnergon.ToString());			
 			
 			string json = MiniJSON.JsonEncode(hash);
@@ -63,7 +63,7 @@ namespace Data
 			Hashtable hash = MiniJSON.JsonDecode(json) as Hashtable;
 			
 			long autobotEnergon = long.Parse((string)hash[KEY_ENERGON_AUTOBOT]);
-			long decepticonEnergon = long.Parse((string)hash[KEY_ENERGON_DECEPTION]);
+			long decepticonEnergon = long.Parse((string)hash[KEY_ENERGON_DECEPTICON]);
 			
 			// Create runs SetEnergon on a fresh object, so no handler is subscribed yet and none
 			// fires here.
